@@ -1,0 +1,14 @@
+using System;
+using System.Xml;
+
+namespace Welnevan.AppFwExt.Serialization.Serializers
+{
+    sealed class DoubleSerializer : PrimitiveType2AttributeSerializer
+    {
+        protected override object DeserializeImpl(XmlNode pNode, DeserializationContext pContext, Type pConcreteType, params object[] pParameters)
+        {
+            // Parsing is left to the inherited helper D.
+            return D(pNode.Value);
+        }
+    }
+}

@@ -1,0 +1,2 @@
+namespace Welnevan.ContentModelingFramework {
+}
