@@ -117,7 +117,7 @@ namespace Welnevan.AppFwExt
             if (suffixes.Count > 0)
             {
                 suffixes.Sort();
-                int num2 = Math.Min(suffixes[0], suffixes[suffixes.Count - 1]);
+                int num2 = System.Math.Min(suffixes[0], suffixes[suffixes.Count - 1]);
                 if (num2 == 1)
                 {
                     newIndex = suffixes.Find(delegate (int i) {

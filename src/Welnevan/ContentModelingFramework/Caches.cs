@@ -74,6 +74,21 @@ namespace Welnevan.ContentModelingFramework {
 
 		void IObjectContainer.ObjectIdChanged(IObjectManager manager, object obj, string prevId) {
 		}
+
+		private Dictionary<Type, object> _singletons = new Dictionary<Type, object>();
+
+		/// <summary>
+		/// One object per type, kept apart from the entries, so Clear leaves it.
+		/// </summary>
+		public virtual object GetSingleton(Type type) {
+			object ret;
+			_singletons.TryGetValue(type, out ret);
+			return ret;
+		}
+
+		public virtual void SetSingleton(Type type, object obj) {
+			_singletons[type] = obj;
+		}
 	}
 
 	/// <summary>

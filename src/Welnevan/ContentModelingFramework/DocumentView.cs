@@ -150,9 +150,9 @@ namespace Welnevan.ContentModelingFramework
         {
             if (IsNewDocument)
             {
-                // A new document must not yet have a file or a project status before it is
+                // A new document must not yet have a file or a status other than New before it is
                 // initialised here.
-                if (Document.FileInfo != null || Document.Status != ManagedDocument.CMFDocumentStatus.NoProject)
+                if (Document.FileInfo != null || Document.Status != DocumentStatus.New)
                     throw new CMFException("DocumentView: Inconsistent state!");
 
                 Document.Init(_newDocRoot, fileInfo);
@@ -177,8 +177,8 @@ namespace Welnevan.ContentModelingFramework
 
         public void Restore()
         {
-            // Only cached objects are cleared; the registrator is kept.
-            Cache.Clear(clearRegistrator: false);
+            // Only cached objects are cleared; they are not disposed.
+            Cache.Clear(disposeContent: false);
             EditedRootObject = DuplicateManagedObject(_originalRootObject, useCache: true);
 
             // The library copy is reverted only if this view replaced it since the last restore

@@ -158,6 +158,7 @@ namespace Welnevan.ContentModelingFramework {
 
 		private void HandleFileWatcherEvent(string eventName, string filterName, string fileName) {
 			HandleResourceChange(eventName, fileName);
+			FireEvents();
 		}
 
 		private void HandleResourceChange(string eventName, string fileName) {

@@ -21,7 +21,7 @@ namespace Welnevan.ContentModelingFramework
         /// and each original maps to exactly one clone.
         /// </summary>
         private Dictionary<object, object> _store
-            = new Dictionary<object, object>(new ReferenceEqualityComparer());
+            = new Dictionary<object, object>(new AppFwExt.ReferenceEqualityComparer<object>());
 
         private object _monitor = new object();
 
@@ -211,6 +211,20 @@ namespace Welnevan.ContentModelingFramework
                 return Duplicate(eg_sortedDictionary);
             }
             return (IDictionary<TKey, TValue>)Duplicate((object)dictionary);
+        }
+
+        /// <summary>
+        /// A new, empty object for a clone of type, which may be a proxy type. A managed type
+        /// with a manager in the library gets a proxy bound to this context; any other type is
+        /// built by its parameterless constructor.
+        /// </summary>
+        public virtual object CreateUninitialized(Type type)
+        {
+            type = CMFUtils.Unproxy(type);
+            var manager = Library == null ? null : Library.GetManager(type);
+            if (manager != null && manager.IsObjectManaged)
+                return manager.CreateUninitialized(this);
+            return Activator.CreateInstance(type, true);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Xml.Linq;
+using Welnevan.AppFwExt;
 
 namespace Welnevan.ContentModelingFramework
 {

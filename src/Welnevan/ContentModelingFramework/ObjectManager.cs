@@ -295,30 +295,6 @@ namespace Welnevan.ContentModelingFramework
     }
 
 
-    public interface IDefinitionManager : IObjectManager
-    {
-        IObjectManager ProductObjectManager
-        {
-            get;
-        }
-
-        IObjectManager ParameterObjectManager
-        {
-            get;
-        }
-
-        object CreateEmptyParameterObject(object definition);
-
-        /// <summary>
-        /// can return the definition itself if parameter class is a proxy for the definition
-        /// </summary>
-        object TryCreateRealParameterObject(object definition, object maybeParameters, ICreationContext creationContext);
-
-        object CreateProductObject(object definition, object parameters, ICreationContext creationContext);
-
-        bool IsProductCacheable(object definition, object parameters, ICreationContext creationContext);
-    }
-
     public class DefinitionManager : XmlObjectManager, IDefinitionManager
     {
         private static readonly Type ParametricProductDefinitionType = typeof(ManagedDefinition<,>);

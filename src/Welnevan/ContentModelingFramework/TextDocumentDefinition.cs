@@ -61,6 +61,16 @@ namespace Welnevan.ContentModelingFramework {
 			this.RootObjectManager.StoreIntoDocument(text, ctx.CurrentDocument);
 			return text;
 		}
+
+		/// <summary>
+		/// Writes the text back as it is; the writer is flushed but not disposed, so the stream
+		/// stays open for the caller.
+		/// </summary>
+		public override void Serialize(object rootObject, Stream stream, ManagedSerializationContext ctx) {
+			var writer = new StreamWriter(stream);
+			writer.Write(((ManagedText)rootObject).Text);
+			writer.Flush();
+		}
 	}
 
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.IO;
-using Welnevan.ContentModelingFramework.Serialization;
 
 namespace Welnevan.ContentModelingFramework
 {

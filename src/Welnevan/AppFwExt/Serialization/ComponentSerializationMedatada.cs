@@ -1,5 +1,4 @@
 using System;
-using Welnevan.ContentModelingFramework.Serialization;
 using System.Xml;
 using System.Reflection;
 using System.Collections;

@@ -28,3 +28,84 @@ namespace Welnevan.ContentModelingFramework.Implementation
   }
 
 }
+
+namespace Welnevan.ContentModelingFramework.Implementation
+{
+  using System.Collections.Generic;
+  using System.ComponentModel;
+
+  /// <summary>
+  /// The interceptor of one managed object: it hands property calls to the manager and raises
+  /// PropertyChanged for the proxy.
+  /// </summary>
+  public class ManagedObjectInterceptor : IManagedObjectInterceptor
+  {
+    private Dictionary<PropertyData, string> _ids = new Dictionary<PropertyData, string>();
+
+    public IObjectContainer CurrentContainer { get; private set; }
+    public IObjectManager Manager { get; private set; }
+    public object Target { get; private set; }
+    public object Proxy { get; private set; }
+
+    /// <summary>
+    /// Mixed into Castle proxies, so they implement INotifyPropertyChanged.
+    /// </summary>
+    public PropertyChangedMixin PropertyChangedMixin { get; private set; }
+
+    internal ManagedObjectInterceptor(IObjectManagerInternal manager, IObjectContainer container)
+    {
+      Manager = manager;
+      CurrentContainer = container;
+      PropertyChangedMixin = new PropertyChangedMixin();
+    }
+
+    public void OnProxyCreated(object target, object proxy)
+    {
+      Target = target;
+      Proxy = proxy;
+    }
+
+    public void Intercept(IInvocation invocation)
+    {
+      ((IObjectManagerInternal)Manager).ProcessInvocation(invocation, this);
+    }
+
+    public string GetId(PropertyData property)
+    {
+      string id;
+      _ids.TryGetValue(property, out id);
+      return id;
+    }
+
+    public void SetId(PropertyData property, string id)
+    {
+      _ids[property] = id;
+    }
+
+    public PropertyData GetManagedProperyData(string propertyName)
+    {
+      return Manager.GetPropertyData(propertyName);
+    }
+
+    public void NotifyPropertyChanged(string propertyName)
+    {
+      var staticProxy = Proxy as IStaticProxy;
+      if (staticProxy != null)
+        staticProxy.InvokePropertyChanged(propertyName);
+      else
+        PropertyChangedMixin.Raise(Proxy, propertyName);
+    }
+  }
+
+  public class PropertyChangedMixin : INotifyPropertyChanged
+  {
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    public void Raise(object sender, string propertyName)
+    {
+      var handler = PropertyChanged;
+      if (handler != null)
+        handler(sender, new PropertyChangedEventArgs(propertyName));
+    }
+  }
+}

@@ -9,8 +9,8 @@ namespace Welnevan.ContentModelingFramework.Utils
     /// </summary>
     public class RandomValue : IDuplicatable, IEquatable<RandomValue>
     {
-        protected const double Deg2RadScale = Math.PI / 180.0;
-        protected const double Rad2DegScale = 180.0 / Math.PI;
+        protected const double Deg2RadScale = System.Math.PI / 180.0;
+        protected const double Rad2DegScale = 180.0 / System.Math.PI;
 
         /// <summary>
         /// Cached Max - Min, set once in the constructor; Min and Max have private setters, so it
@@ -48,7 +48,7 @@ namespace Welnevan.ContentModelingFramework.Utils
         protected double GetDoubleValueImpl(Random random)
         {
             double val = random.NextDouble();
-            val = Math.Round(val, 8);
+            val = System.Math.Round(val, 8);
 
             return Min + val * _diff;
         }

@@ -1,4 +1,3 @@
-using Welnevan.ContentModelingFramework.Serialization.Tools;
 using Welnevan.ContentModelingFramework;
 
 namespace Welnevan.Serialization.Attributes

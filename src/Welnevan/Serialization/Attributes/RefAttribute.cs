@@ -1,5 +1,3 @@
-using Welnevan.ContentModelingFramework.Serialization;
-using Welnevan.ContentModelingFramework.Serialization.Tools;
 using Welnevan.ContentModelingFramework;
 
 namespace Welnevan.Serialization.Attributes

@@ -48,7 +48,7 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
         public override IEnumerable<Tuple<object, NodeType>> GetAvailableObjects(object obj, NodeType nodeType, SerializationContext ctx)
         {
             // Childless node types expose nothing to walk.
-            if (nodeType.IsChildlessNodetype())
+            if (FieldSerializationInfoAttribute.IsChildlessNodetype(nodeType))
             {
                 return NoObjects;
             }
