@@ -20,7 +20,6 @@ namespace Welnevan.ContentModelingFramework
 
         public IEnumerable<LibraryRoot> Roots { get { return _roots; } }
         public IEnumerable<ManagedDocument> Documents { get { return _documents; } }
-        public IEnumerable<IDocumentDefinition> Definitions { get { return _definitions; } }
         public IObjectCache Cache { get; private set; }
 
         Library IObjectContainer.Library { get { return this; } }

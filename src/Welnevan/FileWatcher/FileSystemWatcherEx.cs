@@ -3,16 +3,13 @@ using System.IO;
 namespace Welnevan.FileWatcher
 {
 	/// <summary>
-	/// A FileSystemWatcher that knows which notify filter it was made for.
+	/// A FileSystemWatcher for one notify filter, set up from a WatcherInfo.
 	/// </summary>
 	public class FileSystemWatcherEx : FileSystemWatcher
 	{
-		public NotifyFilters WatchedFilter { get; private set; }
-
 		public FileSystemWatcherEx(WatcherInfo info, NotifyFilters filter)
 			: base(info.WatchPath)
 		{
-			WatchedFilter = filter;
 			NotifyFilter = filter;
 			IncludeSubdirectories = info.IncludeSubFolders;
 			if (!string.IsNullOrEmpty(info.FileFilter))

@@ -29,16 +29,6 @@ namespace Welnevan.AppFwExt.Serialization
 
         public ICollection<object> Values { get { return _data.Values; } }
 
-        public bool ContainsKey(string key)
-        {
-            return _data.ContainsKey(key);
-        }
-
-        public bool Remove(string key)
-        {
-            return _data.Remove(key);
-        }
-
         public int Count { get { return _data.Count; } }
 
         public object SyncRoot { get { return ((ICollection)_data).SyncRoot; } }

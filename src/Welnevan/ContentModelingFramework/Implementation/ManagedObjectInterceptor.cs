@@ -44,7 +44,6 @@ namespace Welnevan.ContentModelingFramework.Implementation
 
     public IObjectContainer CurrentContainer { get; private set; }
     public IObjectManager Manager { get; private set; }
-    public object Target { get; private set; }
     public object Proxy { get; private set; }
 
     /// <summary>
@@ -61,7 +60,6 @@ namespace Welnevan.ContentModelingFramework.Implementation
 
     public void OnProxyCreated(object target, object proxy)
     {
-      Target = target;
       Proxy = proxy;
     }
 
