@@ -105,6 +105,86 @@ namespace Welnevan.Tests
         }
     }
 
+    /// <summary>
+    /// A child object with an id; Initialize counts the calls that a load makes.
+    /// </summary>
+    [Managed]
+    public class Ingredient : ManagedObjectWithId
+    {
+        public virtual int Initializations { get; set; }
+
+        protected override void Initialize(IObjectManager mgr, params object[] args)
+        {
+            Initializations++;
+        }
+    }
+
+    /// <summary>
+    /// Overrides the inherited [Id] property and holds ingredients with ids of their own.
+    /// </summary>
+    [Managed]
+    public class Pantry : ManagedObjectWithId
+    {
+        private string _id;
+
+        public override string Id { get { return _id; } set { _id = value; } }
+        public virtual ManagedCollection<Ingredient> Ingredients { get; set; }
+
+        protected override void Deserialize(XElement xml, ManagedDeserializationContext ctx, params object[] args)
+        {
+            base.Deserialize(xml, ctx, args);
+            Ingredients = (ManagedCollection<Ingredient>)ctx.Deserialize(ctx.Library.GetManager<ManagedCollection<Ingredient>>(), xml.Element("Ingredients"), "Ingredient");
+        }
+
+        protected override XElement Serialize(ManagedSerializationContext ctx, string name, params object[] args)
+        {
+            var xml = base.Serialize(ctx, name, args);
+            xml.Add(((IXmlObject)Ingredients).Serialize(ctx, "Ingredients", "Ingredient"));
+            return xml;
+        }
+
+        protected override void CopyDataIntoClone(object clone, DuplicationContext ctx)
+        {
+            base.CopyDataIntoClone(clone, ctx);
+            ((Pantry)clone).Ingredients = ctx.Duplicate(Ingredients);
+        }
+    }
+
+    /// <summary>
+    /// Links to its own type and, through Teacher, back to itself.
+    /// </summary>
+    [Managed]
+    public class Course : ManagedObjectWithId
+    {
+        public virtual Course Next { get; set; }
+        public virtual Teacher Teacher { get; set; }
+    }
+
+    [Managed]
+    public class Teacher : ManagedObjectWithId
+    {
+        public virtual Course Course { get; set; }
+    }
+
+    /// <summary>
+    /// A set-chain step that trims the value before the next step sets it.
+    /// </summary>
+    public class TrimmingSetProcessor : IInvocationProcessor
+    {
+        private readonly IInvocationProcessor _next;
+
+        public TrimmingSetProcessor(IInvocationProcessor next)
+        {
+            _next = next;
+        }
+
+        public void Process(IInvocation invocation, IManagedObjectInterceptor interceptor)
+        {
+            invocation.SetArgumentValue(0, ((string)invocation.GetArgumentValue(0)).Trim());
+            _next.Process(invocation, interceptor);
+        }
+    }
+
     public class ShapeParameters
     {
         public int Size;

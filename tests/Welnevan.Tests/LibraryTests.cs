@@ -22,6 +22,7 @@ namespace Welnevan.Tests
             dir.File("main.info", "<DisplayInfo id='main' displayName='Main' icon='icon.png'/>");
             dir.File("circle.shape", "<Shape id='circle' kind='round'/>");
             dir.File("plain.label", "<Label id='plain'/>");
+            dir.File("shelf.pantry", "<Pantry id='shelf'><Ingredients><Ingredient id='flour'/><Ingredient id='egg'/></Ingredients></Pantry>");
             dir.File("readme.txt", "hello text");
             using (var bitmap = new Bitmap(4, 3))
                 bitmap.Save(dir.File("icon.png"), ImageFormat.Png);
@@ -31,12 +32,13 @@ namespace Welnevan.Tests
         {
             var library = new Library(LibraryRoot.CreateMainRoot(path));
             library.Register(extraTypes);
-            library.Register(typeof(ManagedParameterCollection), typeof(GenericParameter));
+            library.Register(typeof(ManagedParameterCollection), typeof(GenericParameter), typeof(ManagedCollection<Ingredient>), typeof(Ingredient));
             // The display info is registered before the images that it names: priority orders them.
             XmlDocumentDefinition.CreateAndRegister<DisplayInfo>(library, "*.info");
             XmlDocumentDefinition.CreateAndRegister<Item>(library, "*.item");
             XmlDocumentDefinition.CreateAndRegister<ShapeDefinition>(library, "*.shape");
             XmlDocumentDefinition.CreateAndRegister<LabelDefinition>(library, "*.label");
+            XmlDocumentDefinition.CreateAndRegister<Pantry>(library, "*.pantry");
             TextDocumentDefinition.CreateAndRegister(library, "*.txt");
             ImageDocumentDefinition.CreateAndRegister(library, "*.png");
             library.Register<SquareManager>();
@@ -65,8 +67,20 @@ namespace Welnevan.Tests
                 Assert.Same(library.GetObject<ImageReference>("icon.png"), info.Icon);
                 Assert.Equal(4, info.Icon.Image.Width);
                 Assert.Equal("hello text", library.GetObject<ManagedText>("readme").Text);
-                Assert.Equal(7, library.Documents.Count());
+                Assert.Equal(8, library.Documents.Count());
                 Assert.All(library.Documents, d => Assert.Equal(DocumentStatus.Valid, d.Status));
+
+                // An overridden [Id] property still holds the id; each object read is initialized once.
+                var pantry = library.GetObject<Pantry>("shelf");
+                Assert.Equal(new[] { "flour", "egg" }, pantry.Ingredients.Select(i => i.Id));
+                Assert.Same(pantry.Ingredients[0], library.GetObject<Ingredient>("flour"));
+                Assert.All(pantry.Ingredients, i => Assert.Equal(1, i.Initializations));
+
+                // A temporal container keeps what is stored in it out of the library.
+                var temporal = library.CreateTemporalContainer();
+                temporal.StoreObject(typeof(Item), item, "kept");
+                Assert.Same(item, temporal.GetObject(typeof(Item), "kept"));
+                Assert.Null(library.GetObject<Item>("kept"));
             }
         }
 
@@ -124,6 +138,12 @@ namespace Welnevan.Tests
                 item.Name = "Changed";
                 Assert.Equal("Name", changed);
                 Assert.Equal("Changed", ((Item)proxy.DynProxyGetTarget()).Name);
+
+                // A set chain that changes the value reaches the target.
+                var nameData = library.GetManager<Item>().GetPropertyData("Name");
+                nameData.SetInvocationProcessor = new TrimmingSetProcessor(nameData.SetInvocationProcessor);
+                item.Name = "  Trimmed ";
+                Assert.Equal("Trimmed", item.Name);
             }
         }
 
@@ -173,6 +193,7 @@ namespace Welnevan.Tests
                 Assert.Equal("Saved", library.GetObject<Item>("a").Name);
 
                 view.EditedRootObject.Name = "Unsaved";
+                Assert.Equal("Saved", library.GetObject<Item>("a").Name);
                 view.Restore();
                 Assert.Equal("Saved", view.EditedRootObject.Name);
 
@@ -193,9 +214,40 @@ namespace Welnevan.Tests
                 Assert.False(newView.IsNewDocument);
                 Assert.Equal("New", library.GetObject<Item>("fresh").Name);
 
+                // A new document whose type links back to itself, directly or through another type.
+                library.Register<Teacher>();
+                var course = root.EditNewDocument<Course>(XmlDocumentDefinition.CreateAndRegister<Course>(library, "*.course")).Document.RootObject;
+                Assert.Null(course.Next);
+                Assert.Null(course.Teacher.Course);
+
+                // Saving and restoring keep the children of a root in the library.
+                var pantryView = DocumentView.Create((ManagedDocument<Pantry>)library.Documents.Single(d => d.FileName == "shelf.pantry"));
+                pantryView.Save();
+                Assert.Same(pantryView.Document.RootObject.Ingredients[0], library.GetObject<Ingredient>("flour"));
+                pantryView.Restore();
+                Assert.Same(pantryView.Document.RootObject.Ingredients[1], library.GetObject<Ingredient>("egg"));
+
+                // A text document saved under a new name takes its id from that name.
+                var readme = library.Documents.Single(d => d.FileName == "readme.txt");
+                var textView = root.EditNewDocument<ManagedText>(readme.Definition);
+                textView.EditedRootObject.Text = "fresh text";
+                textView.SaveAs("fresh-notes.txt");
+                Assert.Equal("fresh text", library.GetObject<ManagedText>("fresh-notes").Text);
+                var original = library.GetObject<ManagedText>("readme");
+                DocumentView.Create(readme).SaveAs("copy-notes.txt");
+                Assert.Equal("hello text", library.GetObject<ManagedText>("copy-notes").Text);
+                Assert.Same(original, library.GetObject<ManagedText>("readme"));
+
+                // An image lives outside the content, so saving its document leaves the file as it is.
+                var iconFile = Path.Combine(dir.Path, "icon.png");
+                var iconBytes = File.ReadAllBytes(iconFile);
+                DocumentView.Create(library.Documents.Single(d => d.FileName == "icon.png")).Save();
+                Assert.Equal(iconBytes, File.ReadAllBytes(iconFile));
+
                 var reloaded = CreateLibrary(dir.Path);
                 Assert.Equal("New", reloaded.GetObject<Item>("fresh").Name);
                 Assert.Equal("Saved", reloaded.GetObject<Item>("a").Name);
+                Assert.Equal("egg", reloaded.GetObject<Ingredient>("egg").Id);
             }
         }
     }

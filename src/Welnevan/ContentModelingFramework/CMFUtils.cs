@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -31,10 +32,17 @@ namespace Welnevan.ContentModelingFramework
         /// <summary>
         /// Gives every null property whose type has a manager in the library a new object of that
         /// type; with recursive, those objects are filled too, and with overwrite, set properties
-        /// are replaced as well.
+        /// are replaced as well. A recursive fill leaves a property null whose type is already
+        /// being filled, so a type that links back to itself ends.
         /// </summary>
         public static void FillWithDefaults(IObjectManager manager, IObjectContainer container, object obj, bool recursive, bool overwrite)
         {
+            FillWithDefaults(manager, container, obj, recursive, overwrite, new HashSet<Type>());
+        }
+
+        private static void FillWithDefaults(IObjectManager manager, IObjectContainer container, object obj, bool recursive, bool overwrite, HashSet<Type> filling)
+        {
+            filling.Add(manager.ObjectType);
             foreach (var property in manager.PropertyData)
             {
                 if (property == manager.IdPropertyData)
@@ -43,14 +51,15 @@ namespace Welnevan.ContentModelingFramework
                     continue;
 
                 var propertyManager = manager.Library.GetManager(property.PropertyInfo.PropertyType);
-                if (propertyManager == null || !propertyManager.IsObjectManaged)
+                if (propertyManager == null || !propertyManager.IsObjectManaged || (recursive && filling.Contains(propertyManager.ObjectType)))
                     continue;
 
                 var value = propertyManager.CreateUninitialized(container);
                 if (recursive)
-                    FillWithDefaults(propertyManager, container, value, true, overwrite);
+                    FillWithDefaults(propertyManager, container, value, true, overwrite, filling);
                 property.SetMethod.Invoke(obj, new[] { value });
             }
+            filling.Remove(manager.ObjectType);
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace Welnevan.ContentModelingFramework
 
             // A separate copy is saved, so later edits to EditedRootObject do not change the
             // document.
-            var savedRoot = DuplicateManagedObject(EditedRootObject, true);
+            var savedRoot = DuplicateManagedObject(EditedRootObject);
 
             Document.ReplaceRoot(savedRoot);
 

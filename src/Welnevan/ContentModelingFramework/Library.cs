@@ -221,11 +221,12 @@ namespace Welnevan.ContentModelingFramework
         }
 
         /// <summary>
-        /// A container for objects that are not to be stored in the library.
+        /// A container for objects that are not to be stored in the library: it keeps them in a
+        /// cache of its own.
         /// </summary>
         public IObjectContainer CreateTemporalContainer()
         {
-            return new ObjectContainer(this);
+            return new ObjectContainer(this, new BasicObjectCache());
         }
 
         void IObjectContainer.ObjectIdChanged(IObjectManager manager, object obj, string prevId)

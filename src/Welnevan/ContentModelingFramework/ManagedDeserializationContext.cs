@@ -25,9 +25,15 @@ namespace Welnevan.ContentModelingFramework
             Library = library;
         }
 
+        /// <summary>
+        /// Reads the element through the manager's XML serializer, then lets the manager
+        /// initialize the object.
+        /// </summary>
         public object Deserialize(IObjectManager manager, XElement element, params object[] args)
         {
-            return manager.Serialization.CurrentXmlSerializer.Deserialize(element, this, args);
+            var obj = manager.Serialization.CurrentXmlSerializer.Deserialize(element, this, args);
+            manager.InitializeObject(obj, args);
+            return obj;
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Welnevan.ContentModelingFramework
 {
@@ -85,20 +87,25 @@ namespace Welnevan.ContentModelingFramework
         }
 
         /// <summary>
-        /// Writes RootObject to the file, creating its folder when needed.
+        /// Writes RootObject to the file, creating its folder when needed. An image lives outside
+        /// the content and its definition writes nothing, so an image file is left as it is.
         /// </summary>
         public void Save()
         {
-            FileInfo.Directory.Create();
-            using (var stream = new FileStream(FullPath, FileMode.Create))
-                Definition.Serialize(RootObject, stream, new ManagedSerializationContext(Library));
+            if (!(Definition is ImageDocumentDefinition))
+            {
+                FileInfo.Directory.Create();
+                using (var stream = new FileStream(FullPath, FileMode.Create))
+                    Definition.Serialize(RootObject, stream, new ManagedSerializationContext(Library));
+            }
             FileInfo.Refresh();
             Status = DocumentStatus.Valid;
         }
 
         /// <summary>
-        /// Takes the objects of the old root out of the library and puts the new root in; a
-        /// document the library does not hold yet is added to it.
+        /// Takes the objects of the old root out of the library and puts the new root and the
+        /// managed objects it holds in, the root attached to this document as a load attaches it;
+        /// a document the library does not hold yet is added to it.
         /// </summary>
         public void ReplaceRoot(object root)
         {
@@ -113,8 +120,39 @@ namespace Welnevan.ContentModelingFramework
 
             RootObject = root;
             if (root != null)
+            {
+                Definition.RootObjectManager.OnCreatedInDocument(root, this);
                 OnObjectReady(Definition.RootObjectManager, root);
+                AddHeldObjects(root, new HashSet<object>(new AppFwExt.ReferenceEqualityComparer<object>()) { root });
+            }
             Library.AddDocument(this);
+        }
+
+        /// <summary>
+        /// Reports the managed objects in obj's managed properties, or among its items, as objects
+        /// of this document. One whose id the library holds already belongs to another document
+        /// and is left out.
+        /// </summary>
+        private void AddHeldObjects(object obj, HashSet<object> seen)
+        {
+            var held = Library.GetManager(obj.GetType()).PropertyData
+                .Where(p => !p.PropertyInfo.PropertyType.IsValueType && p.PropertyInfo.PropertyType != typeof(string))
+                .Select(p => p.GetMethod.Invoke(obj, null));
+            if (obj is IEnumerable)
+                held = held.Concat(((IEnumerable)obj).Cast<object>());
+
+            foreach (var child in held.ToList())
+            {
+                var manager = child == null ? null : Library.GetManager(child.GetType());
+                if (manager == null || !manager.IsObjectManaged || !seen.Add(child))
+                    continue;
+                var id = manager.HasId ? manager.GetObjectId(child) : null;
+                if (id != null && Library.Cache.GetObject(manager.ObjectType, id) != null)
+                    continue;
+
+                OnObjectReady(manager, child);
+                AddHeldObjects(child, seen);
+            }
         }
 
         public override string ToString()

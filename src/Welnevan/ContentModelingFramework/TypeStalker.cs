@@ -51,10 +51,10 @@ namespace Welnevan.ContentModelingFramework
             {
                 if (_properties.ContainsKey(property.Name) || property.GetIndexParameters().Length > 0
                     || property.GetGetMethod(true) == null || property.GetSetMethod(true) == null
-                    || property.IsDefined(typeof(NonManagedAttribute), true))
+                    || Attribute.IsDefined(property, typeof(NonManagedAttribute), true))
                     continue;
 
-                bool isId = property.IsDefined(typeof(IdAttribute), true);
+                bool isId = Attribute.IsDefined(property, typeof(IdAttribute), true);
                 var data = new PropertyData(property, isId);
                 _properties[property.Name] = data;
 

@@ -4,7 +4,12 @@ namespace Welnevan.ContentModelingFramework.Implementation
 
     public class SetInvocation : ManagedPropertyInvocation
     {
-        public object Value { get; set; }
+        /// <summary>
+        /// One array per invocation, so SetArgumentValue in the set chain changes Value.
+        /// </summary>
+        private readonly object[] _arguments = new object[1];
+
+        public object Value { get { return _arguments[0]; } set { _arguments[0] = value; } }
         public override MethodInfo Method
         {
             get
@@ -15,8 +20,7 @@ namespace Welnevan.ContentModelingFramework.Implementation
 
         public override object[] Arguments
         {
-            // A new one-element array is built from Value on every read.
-            get { return new[] { Value }; }
+            get { return _arguments; }
         }
 
         /// <summary>
