@@ -33,8 +33,8 @@ namespace Welnevan.Tests
             {
                 var graph = new ValueGraph { Image = new Bitmap(3, 2) };
                 ((Bitmap)graph.Image).SetPixel(2, 1, Color.Blue);
-                graph.Matrix.m23 = 4;
-                graph.Matrix4.m34 = -1;
+                graph.Matrix.m23 = 1.0 / 3;
+                graph.Matrix4.m34 = -0.1 - 0.2;
                 graph.Bag["count"] = 3;
                 graph.Bag["name"] = "bag";
 
@@ -74,7 +74,7 @@ namespace Welnevan.Tests
             using (var dir = new TempDir())
             {
                 var first = new Part("first");
-                var lonely = new Part("lonely");
+                var lonely = new Nest { Name = "lonely", Inner = new Part("inner"), Back = first };
                 var origin = new Part("origin");
                 var graph = new ReferenceGraph { Early = first, First = first, Second = first, Lonely = lonely, Global = origin };
                 graph.Skipped = "written?";
@@ -82,6 +82,13 @@ namespace Welnevan.Tests
                 graph.Weak = new System.Collections.Generic.List<Part> { lonely, first };
                 graph.WeakBag = new ObjectDictionary();
                 graph.WeakBag["x"] = first;
+                graph.Plain = lonely;
+                graph.Front = new Seat { Occupant = first, Row = 1 };
+                graph.Seats = new System.Collections.Generic.List<Seat> { new Seat { Occupant = first, Row = 2 } };
+                var ticket = new Ticket { Code = "a" };
+                graph.Tickets = new System.Collections.Generic.List<Ticket> { ticket, new Ticket { Previous = ticket, Code = "b" } };
+                ((SpecialPart)graph.Derived).PartKind = "base kind";
+                ((SpecialPart)graph.Derived).SpecialKind = "own kind";
 
                 var copy = RoundTrip(graph, dir,
                     ctx => ctx.Profile.RegisterGlobalObject("origin", origin),
@@ -91,12 +98,22 @@ namespace Welnevan.Tests
                 Assert.Same(copy.First, copy.Second);
                 Assert.Same(copy.First, copy.Early);
                 Assert.Equal("lonely", copy.Lonely.Name);
+                Assert.Same(copy.Lonely, copy.Plain);
+                Assert.Equal("inner", ((Nest)copy.Lonely).Inner.Name);
+                Assert.Same(copy.First, ((Nest)copy.Lonely).Back);
+                Assert.Same(copy.First, copy.Front.Occupant);
+                Assert.Same(copy.First, copy.Seats[0].Occupant);
+                Assert.Equal(2, copy.Seats[0].Row);
+                Assert.Same(copy.Tickets[0], copy.Tickets[1].Previous);
                 Assert.Equal("skip", copy.Skipped);
                 Assert.Equal("not", copy.NotSerialized);
                 Assert.Same(copy.Lonely, copy.Weak[0]);
                 Assert.Same(copy.First, copy.Weak[1]);
                 Assert.Same(copy.First, copy.WeakBag["x"]);
-                Assert.Equal(3, Assert.IsType<SpecialPart>(copy.Derived).Extra);
+                var derived = Assert.IsType<SpecialPart>(copy.Derived);
+                Assert.Equal(3, derived.Extra);
+                Assert.Equal("base kind", derived.PartKind);
+                Assert.Equal("own kind", derived.SpecialKind);
                 Assert.Same(origin, copy.Global);
 
                 var unwritten = new ReferenceGraph { Early = new Part("nowhere") };
@@ -160,6 +177,14 @@ namespace Welnevan.Tests
                 var copy = RoundTrip(new Points(), dir);
                 Assert.Equal(20, copy.Legacy.X);
                 Assert.Equal(2, copy.Current.X);
+
+                // A field that an older file holds under an accepted name is read from there.
+                var ctx = new SerializationContext();
+                ctx.Serialize(new Points { Label = "kept" });
+                var root = (XmlElement)ctx.Document.SelectSingleNode("//RootObject");
+                root.SetAttribute("OlderLabel", root.GetAttribute("Label"));
+                root.RemoveAttribute("Label");
+                Assert.Equal("kept", new DeserializationContext(ctx.Document).Deserialize<Points>().Label);
             }
         }
     }

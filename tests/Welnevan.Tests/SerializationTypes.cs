@@ -15,6 +15,8 @@ namespace Welnevan.Tests
     public class Part
     {
         public string Name;
+        private string kind = "part";
+        public string PartKind { get { return kind; } set { kind = value; } }
 
         public Part() { }
         public Part(string name) { Name = name; }
@@ -23,6 +25,36 @@ namespace Welnevan.Tests
     public class SpecialPart : Part
     {
         public int Extra;
+        private string kind = "special";
+        public string SpecialKind { get { return kind; } set { kind = value; } }
+    }
+
+    public class Nest : Part
+    {
+        [Orphan]
+        public Part Inner;
+        [Orphan]
+        public Part Back;
+    }
+
+    public struct Seat
+    {
+        public Part Occupant;
+        public int Row;
+    }
+
+    /// <summary>
+    /// Hashes by its code, which is still unread when its Previous reference is met.
+    /// </summary>
+    public class Ticket
+    {
+        public Ticket Previous;
+        public string Code;
+
+        public override int GetHashCode()
+        {
+            return Code.GetHashCode();
+        }
     }
 
     public class Payload : ICustomSerializable
@@ -67,12 +99,12 @@ namespace Welnevan.Tests
         public SortedDictionary<int, string> Sorted = new SortedDictionary<int, string> { { 2, "b" }, { 1, "a" } };
         public HashSet<string> Set = new HashSet<string> { "p", "q" };
         public ObjectDictionary Bag = new ObjectDictionary();
-        public Vect2 Flat = new Vect2(1, 2);
-        public Vect3 Vector = new Vect3(1.5, -2, 3);
+        public Vect2 Flat = new Vect2(1.0 / 3, 2);
+        public Vect3 Vector = new Vect3(0.1 + 0.2, 1.0 / 3, System.Math.PI);
         public Matrix3x3 Matrix = Matrix3x3.Identity;
         public Matrix4x4 Matrix4 = Matrix4x4.Identity;
-        public AABB3 Box = new AABB3(new Vect3(0, 0, 0), new Vect3(1, 2, 3));
-        public Arc Arc = new Arc(new Vect2(1, 1), 2, 0, 1.5);
+        public AABB3 Box = new AABB3(new Vect3(0, 0, 0), new Vect3(1, 2.0 / 3, 3));
+        public Arc Arc = new Arc(new Vect2(1, 1), 2.0 / 3, 0, System.Math.PI);
         public LineSegment2 Segment = new LineSegment2(new Vect2(0, 0), new Vect2(3, 4));
         public SimplePolygon2 Polygon = new SimplePolygon2(new[] { new Vect2(0, 0), new Vect2(1, 0), new Vect2(0, 1) });
         public Image Image;
@@ -104,6 +136,10 @@ namespace Welnevan.Tests
         public Part Global;
         [Ref(IgnoreMissing = true)]
         public Part Optional;
+        public Part Plain;
+        public Seat Front;
+        public List<Seat> Seats;
+        public List<Ticket> Tickets;
     }
 
     public static class Calls
@@ -173,6 +209,8 @@ namespace Welnevan.Tests
 
     public class Points
     {
+        [Child(AcceptNames = "OldLabel, OlderLabel")]
+        public string Label = "default";
         public LegacyPoint Legacy = new LegacyPoint { X = 2 };
         public CurrentPoint Current = new CurrentPoint { X = 2 };
     }

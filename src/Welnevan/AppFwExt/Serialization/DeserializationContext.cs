@@ -33,9 +33,12 @@ namespace Welnevan.AppFwExt.Serialization
 			Field = field;
 		}
 
+		/// <summary>
+		/// The owner is hashed by reference, as Equals compares it: it may still be half built.
+		/// </summary>
 		public override int GetHashCode()
 		{
-			return Owner.GetHashCode() ^ Field.GetHashCode();
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(Owner) ^ Field.GetHashCode();
 		}
 
 		/// <summary>
@@ -221,6 +224,14 @@ namespace Welnevan.AppFwExt.Serialization
 		{
 			bool dummy;
 			return GetObject(id, null, out dummy);
+		}
+
+		/// <summary>
+		/// An object already read under the id, without asking how a missing one is handled.
+		/// </summary>
+		internal bool TryGetObject(Guid id, out object obj)
+		{
+			return _IDs2Objects.TryGetValue(id, out obj);
 		}
 
 		/// <summary>

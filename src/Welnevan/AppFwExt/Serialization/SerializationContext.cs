@@ -171,8 +171,10 @@ namespace Welnevan.AppFwExt.Serialization
 			if (_orphanObjects.Count > 0)
 			{
 				XmlElement orphanContainerElement = Document.CreateElement("OrphanContainer");
-				foreach (var orphan in _orphanObjects)
+				// Indexed, because an orphan may name further orphans while it is written.
+				for (int i = 0; i < _orphanObjects.Count; i++)
 				{
+					var orphan = _orphanObjects[i];
 					OrphanXmlElementHolder holder = (OrphanXmlElementHolder)(_objects2Nodes[orphan]);
 					Type orphanType = orphan.GetType();
 					XmlSerializer ser = Profile.GetSerializer(orphanType);

@@ -35,22 +35,25 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
                 holder = refHolder;
             }
 
-            foreach (var field in GetFields(type))
+            var fields = GetFields(type);
+            var names = GetMemberNames(fields);
+            for (int i = 0; i < fields.Length; i++)
             {
+                var field = fields[i];
                 var info = FieldSerializationInfoAttribute.GetFieldInfoAttribute(field);
                 if (info.NodeType == NodeType.Skip)
                     continue;
                 var value = field.GetValue(pObject);
                 if (pContext.IsSkipped(value))
                     continue;
-                WriteMember(pContext, node, GetMemberName(field, info), value, field.FieldType, info.NodeType);
+                WriteMember(pContext, node, names[i], value, field.FieldType, info.NodeType);
             }
             return holder;
         }
 
         /// <summary>
-        /// Fields absent from the node are handed to AfterPartialDeserialization, together with
-        /// the skipped ones.
+        /// Fields absent from the node, under their own name and every name that they accept, are
+        /// handed to AfterPartialDeserialization, together with the skipped ones.
         /// </summary>
         protected override object DeserializeImpl(XmlNode pNode, DeserializationContext pContext, Type pConcreteType, params object[] pParameters)
         {
@@ -63,16 +66,24 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
                 extender.BeforeDeserialization(pContext);
 
             var missing = new List<MissingFieldInfo>();
-            foreach (var field in GetFields(pConcreteType))
+            var fields = GetFields(pConcreteType);
+            var names = GetMemberNames(fields);
+            for (int i = 0; i < fields.Length; i++)
             {
+                var field = fields[i];
                 var info = FieldSerializationInfoAttribute.GetFieldInfoAttribute(field);
-                object value;
-                Guid? reference;
+                object value = null;
+                Guid? reference = null;
                 if (info.NodeType == NodeType.Skip
-                    || !ReadMember(pContext, element, GetMemberName(field, info), field.FieldType, info.NodeType, out value, out reference))
+                    || !new[] { names[i] }.Concat(info.AcceptedNamesArray ?? new string[0])
+                        .Any(name => ReadMember(pContext, element, name, field.FieldType, info.NodeType, out value, out reference)))
                 {
                     missing.Add(new MissingFieldInfo(obj, field, info.NodeType));
                 }
+                // A struct is copied into its owner, so a reference to an object read before is
+                // set at once rather than on this copy later.
+                else if (reference != null && pConcreteType.IsValueType && pContext.TryGetObject(reference.Value, out value))
+                    field.SetValue(obj, value);
                 else if (reference != null)
                     pContext.StoreReference(field, obj, reference.Value);
                 else if (value is WeakCollectionDefinition)
@@ -125,6 +136,20 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
         }
 
         /// <summary>
+        /// The member names of fields, derived types first. A field whose name a field of a derived
+        /// type already has is named after its declaring type too, so both are written.
+        /// </summary>
+        private static string[] GetMemberNames(FieldInfo[] fields)
+        {
+            var used = new HashSet<string>();
+            return fields.Select(field =>
+            {
+                var name = GetMemberName(field, FieldSerializationInfoAttribute.GetFieldInfoAttribute(field));
+                return used.Add(name) ? name : XmlConvert.EncodeLocalName(field.DeclaringType.Name + "." + name);
+            }).ToArray();
+        }
+
+        /// <summary>
         /// The attribute's name, else the property name of a backing field, else the field name.
         /// </summary>
         private static string GetMemberName(FieldInfo field, FieldSerializationInfoAttribute info)
@@ -157,9 +182,10 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
                 return;
             }
 
+            // An object met first as an orphan is written in the orphan container, and here by id.
             var type = value.GetType();
             var known = type.IsValueType || type == typeof(string) ? null : ctx[value];
-            if (known != null && !known.IsStub)
+            if (known != null && (!known.IsStub || known is OrphanXmlElementHolder))
             {
                 known.NotifyReferencedTwice();
                 parent.SetAttribute(name, known.Id.ToString());

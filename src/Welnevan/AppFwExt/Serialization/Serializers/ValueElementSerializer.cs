@@ -32,13 +32,42 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
         }
 
         /// <summary>
+        /// Writes a number round-trip, as the primitive serializers write a double, so that it reads
+        /// back exact; XmlHelper.AddAttribute(double) keeps 15 digits.
+        /// </summary>
+        protected static void AddAttribute(XmlElement element, string name, double value)
+        {
+            element.SetAttribute(name, value.ToString("R", CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// A vector node as XmlHelper.AddNode writes it, with exact numbers.
+        /// </summary>
+        protected static void AddNode(XmlElement parent, string name, Vect2 vect)
+        {
+            var node = parent.OwnerDocument.CreateElement(name);
+            AddAttribute(node, "x", vect.x);
+            AddAttribute(node, "y", vect.y);
+            parent.AppendChild(node);
+        }
+
+        protected static void AddNode(XmlElement parent, string name, Vect3 vect)
+        {
+            var node = parent.OwnerDocument.CreateElement(name);
+            AddAttribute(node, "x", vect.x);
+            AddAttribute(node, "y", vect.y);
+            AddAttribute(node, "z", vect.z);
+            parent.AppendChild(node);
+        }
+
+        /// <summary>
         /// Matrix fields m11.. become attributes m00.., as XmlHelper writes a Matrix3x3.
         /// </summary>
         protected static void WriteMatrix(XmlElement element, object matrix, int size)
         {
             for (int r = 1; r <= size; r++)
                 for (int c = 1; c <= size; c++)
-                    XmlHelper.AddAttribute(element, Format("m{0}{1}", r - 1, c - 1), (double)typeof(T).GetField(Format("m{0}{1}", r, c)).GetValue(matrix));
+                    AddAttribute(element, Format("m{0}{1}", r - 1, c - 1), (double)typeof(T).GetField(Format("m{0}{1}", r, c)).GetValue(matrix));
         }
 
         protected static object ReadMatrix(XmlElement element, object matrix, int size)
@@ -54,8 +83,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
     {
         protected override void Write(XmlElement element, Vect2 value)
         {
-            XmlHelper.AddAttribute(element, "x", value.x);
-            XmlHelper.AddAttribute(element, "y", value.y);
+            AddAttribute(element, "x", value.x);
+            AddAttribute(element, "y", value.y);
         }
 
         protected override Vect2 Read(XmlElement element)
@@ -68,9 +97,9 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
     {
         protected override void Write(XmlElement element, Vect3 value)
         {
-            XmlHelper.AddAttribute(element, "x", value.x);
-            XmlHelper.AddAttribute(element, "y", value.y);
-            XmlHelper.AddAttribute(element, "z", value.z);
+            AddAttribute(element, "x", value.x);
+            AddAttribute(element, "y", value.y);
+            AddAttribute(element, "z", value.z);
         }
 
         protected override Vect3 Read(XmlElement element)

@@ -7,14 +7,14 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
 {
     /// <summary>
     /// The points of a geometry value are child elements as XmlHelper writes vectors; its
-    /// numbers are attributes.
+    /// numbers are attributes, written exact.
     /// </summary>
     public class SimplePolygon2Serializer : ValueElementSerializer<SimplePolygon2>
     {
         protected override void Write(XmlElement element, SimplePolygon2 value)
         {
             foreach (var point in value.Points)
-                XmlHelper.AddNode(element, "Point", point);
+                AddNode(element, "Point", point);
         }
 
         protected override SimplePolygon2 Read(XmlElement element)
@@ -27,8 +27,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
     {
         protected override void Write(XmlElement element, AABB2 value)
         {
-            XmlHelper.AddNode(element, "Min", value.Min);
-            XmlHelper.AddNode(element, "Max", value.Max);
+            AddNode(element, "Min", value.Min);
+            AddNode(element, "Max", value.Max);
         }
 
         protected override AABB2 Read(XmlElement element)
@@ -41,8 +41,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
     {
         protected override void Write(XmlElement element, AABB3 value)
         {
-            XmlHelper.AddNode(element, "Min", value.Min);
-            XmlHelper.AddNode(element, "Max", value.Max);
+            AddNode(element, "Min", value.Min);
+            AddNode(element, "Max", value.Max);
         }
 
         protected override AABB3 Read(XmlElement element)
@@ -55,8 +55,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
     {
         protected override void Write(XmlElement element, LineSegment2 value)
         {
-            XmlHelper.AddNode(element, "Start", value.Start);
-            XmlHelper.AddNode(element, "End", value.End);
+            AddNode(element, "Start", value.Start);
+            AddNode(element, "End", value.End);
         }
 
         protected override LineSegment2 Read(XmlElement element)
@@ -69,8 +69,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
     {
         protected override void Write(XmlElement element, LineSegment3 value)
         {
-            XmlHelper.AddNode(element, "Start", value.Start);
-            XmlHelper.AddNode(element, "End", value.End);
+            AddNode(element, "Start", value.Start);
+            AddNode(element, "End", value.End);
         }
 
         protected override LineSegment3 Read(XmlElement element)
@@ -83,8 +83,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
     {
         protected override void Write(XmlElement element, Line2 value)
         {
-            XmlHelper.AddNode(element, "Point", value.Point);
-            XmlHelper.AddNode(element, "Direction", value.Direction);
+            AddNode(element, "Point", value.Point);
+            AddNode(element, "Direction", value.Direction);
         }
 
         protected override Line2 Read(XmlElement element)
@@ -97,10 +97,10 @@ namespace Welnevan.AppFwExt.Serialization.Serializers.Geometry
     {
         protected override void Write(XmlElement element, Arc value)
         {
-            XmlHelper.AddNode(element, "Center", value.Center);
-            XmlHelper.AddAttribute(element, "radius", value.Radius);
-            XmlHelper.AddAttribute(element, "startAngle", value.StartAngle);
-            XmlHelper.AddAttribute(element, "endAngle", value.EndAngle);
+            AddNode(element, "Center", value.Center);
+            AddAttribute(element, "radius", value.Radius);
+            AddAttribute(element, "startAngle", value.StartAngle);
+            AddAttribute(element, "endAngle", value.EndAngle);
         }
 
         protected override Arc Read(XmlElement element)
