@@ -36,6 +36,8 @@ namespace Welnevan.Tests
 
                 Assert.Equal(@".\data\x.txt", AppData.GetRelativePath(@"C:\App\Data\x.txt", @"c:\app\"));
                 Assert.Equal(@"..\data", AppData.GetRelativePath(@"c:\app\data", @"c:\app\bin"));
+                Assert.Equal(@"..\application\x.txt", AppData.GetRelativePath(@"c:\application\x.txt", @"c:\app"));
+                Assert.Equal(@"..\..\application\x.txt", AppData.GetRelativePath(@"c:\application\x.txt", @"c:\app\bin"));
 
                 string path;
                 using (var file = new TemporalFile(dir.Path))
@@ -61,14 +63,14 @@ namespace Welnevan.Tests
                 Log.Level = System.Diagnostics.SourceLevels.Warning;
                 var log = Log.ForClass<AppFwExtTests>();
                 log.Info("hidden {0}", 1);
-                log.Error(new InvalidOperationException("outer", new ArgumentException("inner")), "failed {0}", 42);
+                log.Error(new InvalidOperationException("outer {brace}", new ArgumentException("inner")), "failed {0}", 42);
                 Log.Flush();
                 Log.ClearListeners();
 
                 var text = File.ReadAllText(file);
                 Assert.DoesNotContain("hidden", text);
                 Assert.Contains("Welnevan.Tests.AppFwExtTests : failed 42", text);
-                Assert.Contains("outer", text);
+                Assert.Contains("outer {brace}", text);
                 Assert.Contains("InnerException: System.ArgumentException", text);
                 Assert.Contains("inner", text);
             }

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using Welnevan.AppFwExt.MaterialManager;
 using Xunit;
@@ -22,6 +23,7 @@ namespace Welnevan.Tests
     <MaterialGroup Name='Walls'>
       <MaterialRef Name='Wood' DisplayName='Oak' />
       <MaterialRef Name='Steel' />
+      <MaterialRef Name='Ghost' />
     </MaterialGroup>
   </MaterialGroups>
 </Resources>";
@@ -43,6 +45,7 @@ namespace Welnevan.Tests
                 Assert.True(Resources.AddNewMaterial("Iron", "Metal"));
                 Assert.False(Resources.AddNewMaterial("Iron", "Metal"));
                 Assert.False(Resources.AddNewMaterial("Glass", "Nothing"));
+                Assert.True(Resources.UpdateMaterialTextureEnabled("Steel", true));
                 Assert.True(Resources.CopyMaterial("Steel2", "Steel"));
                 Assert.True(Resources.UpdateMaterialRGB("Iron", Color.FromArgb(10, 20, 30)));
                 Assert.False(Resources.UpdateMaterialRGB("Missing", Color.Red));
@@ -51,6 +54,11 @@ namespace Welnevan.Tests
                 Resources.ResetMaterial("Wood");
                 Assert.Equal(0.5f, Resources.Materials["Wood"].Opacity);
                 Assert.True(Resources.AddMaterialToMaterialGroup("Walls", "Iron"));
+                // Texture paths under the root are saved relative to it, others whole.
+                var outside = Path.GetDirectoryName(dir.Path);
+                var nested = Path.Combine(dir.Path, Path.GetFileName(outside), "wood.png");
+                Assert.True(Resources.UpdateMaterialTextureFullPath("Steel2", nested));
+                Assert.True(Resources.UpdateMaterialTextureFullPath("Iron", outside));
 
                 var saved = dir.File("saved.xml");
                 Resources.SaveResources(saved);
@@ -63,6 +71,13 @@ namespace Welnevan.Tests
                 Assert.Equal(Color.FromArgb(128, 128, 128), Resources.Materials["Steel2"].RGB);
                 Assert.Equal(new[] { "Wood", "Steel", "Iron" }, Resources.MaterialGroups["Walls"].Select(m => m.Name));
                 Assert.Equal("Oak", Resources.DisplayedMaterialGroups["Walls"]["Wood"].DisplayName);
+                Assert.Equal(nested, Resources.Materials["Steel2"].TextureFullPath);
+                Assert.Equal(outside, Resources.Materials["Iron"].TextureFullPath);
+
+                Assert.True(Resources.AddMaterialToMaterialGroup("Walls", "Wood", "Walnut"));
+                Assert.Equal("Walnut", Resources.DisplayedMaterialGroups["Walls"]["Wood"].DisplayName);
+                Assert.True(Resources.CopyMaterial("Wood", "Wood"));
+                Assert.Equal(0.5f, Resources.Materials["Wood"].Opacity);
             }
         }
     }

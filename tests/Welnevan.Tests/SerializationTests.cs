@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
@@ -65,6 +66,11 @@ namespace Welnevan.Tests
                 Assert.Equal("Info", copy.Managed.DisplayName);
 
                 Assert.ThrowsAny<Exception>(() => new DeserializationContext(path, "wrong").Deserialize<ValueGraph>());
+                // A file that fails to load is let go.
+                var refused = dir.File("refused.zip");
+                ctx.Save(refused, "secret");
+                Assert.ThrowsAny<Exception>(() => new DeserializationContext(refused, "wrong"));
+                using (File.Open(refused, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             }
         }
 
@@ -115,6 +121,9 @@ namespace Welnevan.Tests
                 Assert.Equal("base kind", derived.PartKind);
                 Assert.Equal("own kind", derived.SpecialKind);
                 Assert.Same(origin, copy.Global);
+                var profile = new SerializationProfile();
+                profile.RegisterGlobalObject("origin", origin);
+                Assert.True(profile.IsGlobalObjectName("#origin"));
 
                 var unwritten = new ReferenceGraph { Early = new Part("nowhere") };
                 Assert.Throws<ReferencedObjectNotSerializedException>(() => new SerializationContext().Serialize(unwritten));
@@ -174,13 +183,14 @@ namespace Welnevan.Tests
         {
             using (var dir = new TempDir())
             {
-                var copy = RoundTrip(new Points(), dir);
+                var copy = RoundTrip(new Points(), dir, writer => writer.Profile.RegisterSerializer<Code>(new LegacyCodeReader()));
                 Assert.Equal(20, copy.Legacy.X);
                 Assert.Equal(2, copy.Current.X);
+                Assert.Equal(20, ((Code)copy.Boxed).Number);
 
                 // A field that an older file holds under an accepted name is read from there.
                 var ctx = new SerializationContext();
-                ctx.Serialize(new Points { Label = "kept" });
+                ctx.Serialize(new Points { Label = "kept", Boxed = null });
                 var root = (XmlElement)ctx.Document.SelectSingleNode("//RootObject");
                 root.SetAttribute("OlderLabel", root.GetAttribute("Label"));
                 root.RemoveAttribute("Label");

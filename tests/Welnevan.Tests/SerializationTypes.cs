@@ -88,6 +88,7 @@ namespace Welnevan.Tests
         public bool Bool = true;
         public string Text = "a \"quoted\" <text>";
         public string NullMarker = "#null";
+        public string Escaped = "/!/!/kept";
         public string Nothing;
         public Mood Mood = Mood.Angry;
         public Guid Guid = Guid.NewGuid();
@@ -213,5 +214,36 @@ namespace Welnevan.Tests
         public string Label = "default";
         public LegacyPoint Legacy = new LegacyPoint { X = 2 };
         public CurrentPoint Current = new CurrentPoint { X = 2 };
+        public object Boxed = new Code { Number = 2 };
+    }
+
+    /// <summary>
+    /// Written as one attribute when LegacyCodeReader is registered for it; files before 99.0 are
+    /// read by LegacyCodeReader.
+    /// </summary>
+    [UseLegacyDeserializer(typeof(LegacyCodeReader), "<99.0")]
+    public class Code
+    {
+        public int Number;
+    }
+
+    public class LegacyCodeReader : XmlSerializer
+    {
+        protected override IXmlNodeHolder SerializeImpl(object pObject, SerializationContext pContext, string pNodeName, params object[] pParameters)
+        {
+            var attribute = pContext.Document.CreateAttribute(pNodeName);
+            attribute.Value = ((Code)pObject).Number.ToString();
+            return new XmlAttributeHolder(attribute);
+        }
+
+        protected override object DeserializeImpl(XmlNode pNode, DeserializationContext pContext, Type pConcreteType, params object[] pParameters)
+        {
+            return new Code { Number = int.Parse(pNode.Value) * 10 };
+        }
+
+        public override bool SerializesToAttribute
+        {
+            get { return true; }
+        }
     }
 }

@@ -262,7 +262,7 @@ namespace Welnevan.AppFwExt
             if (pFullPath.EndsWith("\\")) pFullPath = pFullPath.Substring(0, pFullPath.Length - 1);
 
             // Base c:\app with full path c:\app\data\x.txt gives .\data\x.txt.
-            if (pFullPath.IndexOf(pBasePath) > -1) return pFullPath.Replace(pBasePath, ".");
+            if (pFullPath == pBasePath || pFullPath.StartsWith(pBasePath + "\\", StringComparison.Ordinal)) return "." + pFullPath.Substring(pBasePath.Length);
 
             //Tomamos la ruta del basePath
             String relativePath = "";
@@ -277,15 +277,15 @@ namespace Welnevan.AppFwExt
                 comparerPath = comparerPath.Substring(0, lastSeparator);
                 relativePath += "..\\";
 
-                if (pFullPath.IndexOf(comparerPath) > -1)
+                if (pFullPath == comparerPath || pFullPath.StartsWith(comparerPath + "\\", StringComparison.Ordinal))
                 {
                     if (pFullPath == comparerPath)
                     {
-                        return pFullPath.Replace(comparerPath, relativePath.Substring(0, relativePath.Length - 1));
+                        return relativePath.Substring(0, relativePath.Length - 1);
                     }
                     else
                     {
-                        return pFullPath.Replace(comparerPath + (pFullPath == comparerPath ? "" : "\\"), relativePath);
+                        return relativePath + pFullPath.Substring(comparerPath.Length + 1);
                     }
                 }
                 lastSeparator = comparerPath.LastIndexOf("\\", comparerPath.Length - 1);

@@ -108,6 +108,8 @@ namespace Welnevan.AppFwExt
 		}
 		public static void ClearListeners()
 		{
+			foreach (TraceListener listener in Source.Listeners)
+				listener.Close();
 			Source.Listeners.Clear();
 		}
 
@@ -235,7 +237,7 @@ namespace Welnevan.AppFwExt
 				// Semmi baja nem megy kuka csak ne legyen exception!
 			}
 			msg = bld.ToString();
-			TraceImpl(et, msg);
+			TraceImpl(et, msg, null);
 		}
 
 		/// <summary>

@@ -216,15 +216,14 @@ namespace Welnevan.AppFwExt.MaterialManager
 
         /// <summary>
         /// Each value read from the source becomes the default of a new item, so Reset on the copy
-        /// goes back to the copied values, not to the source's defaults. The diffuse colour is read
-        /// through DiffuseColor, so a source with a texture on and MixColor off gives the copy
-        /// White.
+        /// goes back to the copied values, not to the source's defaults. The diffuse colour is the
+        /// stored one (RGB), whatever the texture and MixColor settings.
         /// </summary>
         public MaterialResource(string pName, MaterialResource pMaterialResource)
         {
             mName = pName;
 
-            mDiffuseColor = new ResourceItem<Color>(pMaterialResource.DiffuseColor);
+            mDiffuseColor = new ResourceItem<Color>(pMaterialResource.RGB);
             mSpecularColor = new ResourceItem<Color>(pMaterialResource.SpecularColor);
             mEmissiveColor = new ResourceItem<Color>(pMaterialResource.EmissiveColor);
             mSpecularPower = new ResourceItem<float>(pMaterialResource.SpecularPower);
@@ -432,19 +431,14 @@ namespace Welnevan.AppFwExt.MaterialManager
             // the full path, not the shortened one.
             if (mTextureFullPath.Value != pUpperLevelRes.mTextureFullPath.Value)
             {
-                string tmpTextureFileName = "";
-                // Drops every path component that occurs anywhere in the root, not only a leading
-                // prefix. Root "C:\Data\Mat" and path "C:\Data\Mat\Tex\wood.png" give
-                // "Tex\wood.png". A component such as "Tex" is also dropped if the root contains
-                // it.
-                List<string> tmpRootDirectoryComponents = new List<string>(pRoot.Split(Path.DirectorySeparatorChar));
+                string tmpTextureFileName = mTextureFullPath.Value ?? "";
+                // A path under the root is written relative to it: root "C:\Data\Mat" and path
+                // "C:\Data\Mat\Tex\wood.png" give "Tex\wood.png". Any other path is written whole,
+                // and loading's Path.Combine keeps it as it is.
+                string tmpRootPrefix = pRoot.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
-                foreach (string pathComponent in mTextureFullPath.Value.Split(Path.DirectorySeparatorChar))
-                    if (tmpRootDirectoryComponents.Contains(pathComponent) == false)
-                        tmpTextureFileName = tmpTextureFileName + pathComponent + Path.DirectorySeparatorChar;
-                // At least one component must survive. If none does, the string is empty and
-                // Remove(-1) throws.
-                tmpTextureFileName = tmpTextureFileName.Remove(tmpTextureFileName.Length - 1); // remove tailing \
+                if (tmpTextureFileName.StartsWith(tmpRootPrefix, StringComparison.Ordinal))
+                    tmpTextureFileName = tmpTextureFileName.Substring(tmpRootPrefix.Length);
 
                 XmlHelper.AddAttribute(node, "TexImage", tmpTextureFileName);
             }

@@ -123,8 +123,6 @@ namespace Welnevan.AppFwExt.MaterialManager
                     // Iterate over materials and copy into the resultgroup
                     foreach (string lMat in mMaterialGroups[lGroup])
                     {
-                        // Throws if a group refers to a name missing from mMaterials, which
-                        // loading allows because references are not checked.
                         lCurrentResourceGroup.Add(mMaterials[lMat]);
                     }
 
@@ -434,14 +432,15 @@ namespace Welnevan.AppFwExt.MaterialManager
         /// <returns>False if a material with the old name is not exist.</returns>
         public static bool CopyMaterial(string pNewName, string pOldName)
         {
-            // Copying a name onto itself removes the source first, so the lookup below would fail;
-            // pNewName must differ from pOldName.
             if (!mMaterials.ContainsResource(pOldName))
             {
                 return false;
             }
             else
             {
+                // The source is taken first, as it is removed below when copied onto its own name.
+                MaterialResource lOldMaterial = mMaterials[pOldName];
+
                 // If already exists the new material, the add throw an exception. We need to handle this situation explicitly.
                 // The existing material is going to overwrite with the new one.
                 if (mMaterials.ContainsResource(pNewName))
@@ -453,7 +452,7 @@ namespace Welnevan.AppFwExt.MaterialManager
 
                 // Add new material
                 // Copy by constructor
-                mMaterials.Add(new MaterialResource(pNewName, mMaterials[pOldName].CategoryName, mMaterials[pOldName]));
+                mMaterials.Add(new MaterialResource(pNewName, lOldMaterial.CategoryName, lOldMaterial));
                 return true;
             }
         }
@@ -541,9 +540,8 @@ namespace Welnevan.AppFwExt.MaterialManager
                 else
                 {
                     mMaterialGroups[pGroupName].Add(pMaterialName);
-                    // Dictionary.Add throws if this material already has a display name in the
-                    // group, after the name has already been added to the list.
-                    mMaterialRefDisplayNames[pGroupName].Add(pMaterialName, pDisplayName);
+                    // A display name the material already has in the group is replaced.
+                    mMaterialRefDisplayNames[pGroupName][pMaterialName] = pDisplayName;
                     return true;
                 }
 
@@ -619,6 +617,7 @@ namespace Welnevan.AppFwExt.MaterialManager
         public static void LoadResources(string pPath, string pRoot)
         {
             mRoot = pRoot;
+            mResourcesLoaded = false;
 
             XmlDocument lXmlDocument = new XmlDocument();
             lXmlDocument.Load(pPath);
@@ -747,8 +746,7 @@ namespace Welnevan.AppFwExt.MaterialManager
 
             // Loading each material group.
             XmlNode lMaterialGroupsNode = lXmlDocument.DocumentElement.SelectSingleNode("MaterialGroups");
-            // Groups are read last; MaterialRef names are stored as text without checking that the
-            // material exists.
+            // Groups are read last; a MaterialRef naming no loaded material is skipped.
             if (lMaterialGroupsNode != null)
             {
                 foreach (XmlNode lMaterialGroup in lMaterialGroupsNode.SelectNodes("MaterialGroup"))
@@ -766,7 +764,7 @@ namespace Welnevan.AppFwExt.MaterialManager
                         string lMaterial = XmlHelper.GetAttribute(lMatRef, "Name");
 
                         // One group can contain only one reference once.
-                        if (!mMaterialGroups[lGroupName].Contains(lMaterial))
+                        if (!mMaterialGroups[lGroupName].Contains(lMaterial) && mMaterials.ContainsResource(lMaterial))
                         {
                             mMaterialGroups[lGroupName].Add(lMaterial);
                         }

@@ -211,7 +211,7 @@ namespace Welnevan.AppFwExt.Serialization
                     {
                         foreach (var pair in serializerOverrides)
                         {
-                            mSerializers[pair.Key] = pair.Value;
+                            RegisterSerializer(pair.Key, pair.Value);
                         }
                     }
                     foreach (var pair in componentMetadata.TypeMappings)
@@ -227,7 +227,7 @@ namespace Welnevan.AppFwExt.Serialization
                 {
                     if (legacyDeserializerData.AppliesOnVersion(assemblyVersion))
                     {
-                        mSerializers[legacyDeserializerData.Type] = legacyDeserializerData.Deserializer;
+                        RegisterSerializer(legacyDeserializerData.Type, legacyDeserializerData.Deserializer);
                         if (legacyDeserializerData.OldTypeName != null)
                             mTypeMappings[legacyDeserializerData.OldTypeName] = legacyDeserializerData.Type;
                     }
@@ -258,9 +258,9 @@ namespace Welnevan.AppFwExt.Serialization
             if (pObjectType.IsGenericType)
                 pObjectType = pObjectType.GetGenericTypeDefinition();
             XmlSerializer result = null;
-            for (var cls = pObjectType; !serializers.TryGetValue(cls, out result) && cls != TObject; cls = cls.BaseType)
+            for (var cls = pObjectType; cls != null && !serializers.TryGetValue(cls, out result) && cls != TObject; cls = cls.BaseType)
             { }
-            if (result.GetType() == typeof(DefaultSerializer)) {
+            if (result == null || result.GetType() == typeof(DefaultSerializer)) {
                 XmlSerializer res2 = null;
                 foreach (var iface in pObjectType.GetInterfaces()) {
                     var t = iface;
@@ -302,7 +302,7 @@ namespace Welnevan.AppFwExt.Serialization
         public bool IsGlobalObjectName(string name)
         {
             if (name == "#null") return true;
-            return mGlobalNames2Objects.ContainsKey('#' + name);
+            return mGlobalNames2Objects.ContainsKey(name);
         }
 
         public bool IsGlobalObject(object obj)
