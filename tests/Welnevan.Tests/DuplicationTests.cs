@@ -45,6 +45,8 @@ namespace Welnevan.Tests
             Assert.Same(copy.Shared, array[0]);
             var dictionary = ctx.Duplicate(new Dictionary<string, Node> { { "x", b } });
             Assert.Same(copy.Next, dictionary["x"]);
+            Assert.Same(copy.Next, ctx.Duplicate(new Dictionary<string, Node>(System.StringComparer.OrdinalIgnoreCase) { { "x", b } })["X"]);
+            Assert.Same(copy.Next, ctx.Duplicate(new SortedDictionary<string, Node>(System.StringComparer.OrdinalIgnoreCase) { { "x", b } })["X"]);
             Assert.Equal(new[] { 1, 2 }, DuplicationContext.DuplicateSingle(new[] { 1, 2 }));
         }
 

@@ -17,7 +17,7 @@ namespace Welnevan.Tests
         /// </summary>
         static void WriteLibrary(TempDir dir)
         {
-            dir.File("a.item", "<Item id='a' name='First'><Parameters><Parameter name='size' value='3'/><Parameter name='on' value='true'/></Parameters></Item>");
+            dir.File("a.item", "<Item id='a' name='First'><Parameters><Parameter name='size' value='3'/><Parameter name='on' value='true' public='true'/></Parameters></Item>");
             dir.File("b.item", "<Item id='b' name='Second'/>");
             dir.File("main.info", "<DisplayInfo id='main' displayName='Main' icon='icon.png'/>");
             dir.File("circle.shape", "<Shape id='circle' kind='round'/>");
@@ -247,6 +247,7 @@ namespace Welnevan.Tests
                 var reloaded = CreateLibrary(dir.Path);
                 Assert.Equal("New", reloaded.GetObject<Item>("fresh").Name);
                 Assert.Equal("Saved", reloaded.GetObject<Item>("a").Name);
+                Assert.True(reloaded.GetObject<Item>("a").Parameters["on"].IsPublic);
                 Assert.Equal("egg", reloaded.GetObject<Ingredient>("egg").Id);
             }
         }

@@ -92,8 +92,7 @@ namespace Welnevan.ContentModelingFramework {
 	}
 
 	/// <summary>
-	/// Locks on the entry dictionary for get, store and clear only. RemoveObject is not overridden
-	/// and runs without this lock.
+	/// Locks on the entry dictionary for get, store, remove and clear.
 	/// </summary>
 	public class ThreadSafeObjectCache : BasicObjectCache {
 		public override object GetObject(Type type, string id, object parameters = null, ICreationContext creationContext = null) {
@@ -105,6 +104,11 @@ namespace Welnevan.ContentModelingFramework {
 		public override void StoreObject(Type type, object obj, string id, object parameters = null) {
 			lock (_entries)
 				base.StoreObject(type, obj, id, parameters);
+		}
+
+		public override bool RemoveObject(Type type, string id, object parameters = null) {
+			lock (_entries)
+				return base.RemoveObject(type, id, parameters);
 		}
 
 		public override void Clear(bool disposeContent = false) {

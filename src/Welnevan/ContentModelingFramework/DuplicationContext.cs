@@ -156,7 +156,7 @@ namespace Welnevan.ContentModelingFramework
                 {
                     // Keys are duplicated too. If two original keys map to equal clones, the later
                     // pair overwrites the earlier one.
-                    Dictionary<TKey, TValue> newDictionary = new Dictionary<TKey, TValue>(dictionary.Count);
+                    Dictionary<TKey, TValue> newDictionary = new Dictionary<TKey, TValue>(dictionary.Count, dictionary.Comparer);
                     foreach (var pair in dictionary)
                     {
                         var key = this.Duplicate(pair.Key);
@@ -183,9 +183,7 @@ namespace Welnevan.ContentModelingFramework
                 }
                 else
                 {
-                    // The copy takes the default comparer; a custom comparer on the original is
-                    // not carried over.
-                    SortedDictionary<TKey, TValue> newDictionary = new SortedDictionary<TKey, TValue>();
+                    SortedDictionary<TKey, TValue> newDictionary = new SortedDictionary<TKey, TValue>(dictionary.Comparer);
                     foreach (var pair in dictionary)
                     {
                         var key = this.Duplicate(pair.Key);

@@ -89,9 +89,8 @@ namespace Welnevan.ContentModelingFramework
 
 		protected override XElement Serialize(ManagedSerializationContext ctx, string name, params object[] args)
 		{
-			// Only name and value are written; IsPublic is not, so it reads back as false.
 			return new XElement(name ?? "Parameter",
-				new XAttribute("name", Name), new XAttribute("value", Value));
+				new XAttribute("name", Name), new XAttribute("value", Value), new XAttribute("public", IsPublic));
 		}
 
 		protected override void Deserialize(XElement node, ManagedDeserializationContext ctx, params object[] args)
