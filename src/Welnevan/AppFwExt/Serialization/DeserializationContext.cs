@@ -126,8 +126,16 @@ namespace Welnevan.AppFwExt.Serialization
 		{
 			_document = new XmlDocument();
 			// The document must be loaded before Prepare, which reads its Components and
-			// RootObject nodes.
-			LoadDocumentAndAttachments(pInputStream, pPassword);
+			// RootObject nodes. A file that fails to load is closed.
+			try
+			{
+				LoadDocumentAndAttachments(pInputStream, pPassword);
+			}
+			catch
+			{
+				pInputStream.Dispose();
+				throw;
+			}
 			Prepare(false);
 		}
 
@@ -394,29 +402,19 @@ namespace Welnevan.AppFwExt.Serialization
 
 		void LoadDocument(Stream pInputStream, string pPassword)
 		{
-			// The zip stays open after loading because attachments are read from it later; a file
-			// that fails to load is closed.
-			try
-			{
-				_zip = new ZipFile(pInputStream);
-				if (!string.IsNullOrEmpty(pPassword))
-					_zip.Password = pPassword;
+			// The zip stays open after loading because attachments are read from it later.
+			_zip = new ZipFile(pInputStream);
+			if (!string.IsNullOrEmpty(pPassword))
+				_zip.Password = pPassword;
 
-				// The password has to be set before any entry stream is opened.
-				ZipEntry entry = _zip.GetEntry("data.xml");
+			// The password has to be set before any entry stream is opened.
+			ZipEntry entry = _zip.GetEntry("data.xml");
 
-				using (Stream s = _zip.GetInputStream(entry))
-				{
-					// A null resolver stops the document from fetching external entities or DTDs.
-					_document.XmlResolver = null;
-					_document.Load(s);
-				}
-			}
-			catch
-			{
-				pInputStream.Dispose();
-				throw;
-			}
+			Stream s = _zip.GetInputStream(entry);
+			// A null resolver stops the document from fetching external entities or DTDs.
+			_document.XmlResolver = null;
+			_document.Load(s);
+			s.Dispose();
 		}
 
 		protected internal Stream GetAttachmentStream(Guid pAttachmentId)
