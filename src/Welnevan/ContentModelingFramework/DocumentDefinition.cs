@@ -115,8 +115,7 @@ namespace Welnevan.ContentModelingFramework
                 // the root folder only.
                 if(Directory.Exists(Path.GetDirectoryName(Path.Combine(root.Directory.FullName, pattern))))
                 {
-                    var e1 = root.Directory.EnumerateFiles(pattern);
-                    retVal.AddRange(e1);
+                    retVal.AddRange(root.Directory.EnumerateFiles(pattern));
                 }
             }
 

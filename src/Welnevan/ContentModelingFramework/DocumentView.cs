@@ -87,7 +87,7 @@ namespace Welnevan.ContentModelingFramework
 
         public static DocumentView<TRoot> Create<TRoot>(ManagedDocument<TRoot> document)
         {
-            return (DocumentView<TRoot>)(object)Create((ManagedDocument)document);
+            return (DocumentView<TRoot>)Create((ManagedDocument)document);
         }
 
 
@@ -209,9 +209,9 @@ namespace Welnevan.ContentModelingFramework
 
         public new ManagedDocument<TRoot> Document { get { return (ManagedDocument<TRoot>)base.Document; } }
 
-        public static new DocumentView<TRoot> Create(ManagedDocument<TRoot> document)
+        public static DocumentView<TRoot> Create(ManagedDocument<TRoot> document)
         {
-            return (DocumentView<TRoot>)DocumentView.Create<TRoot>(document);
+            return DocumentView.Create<TRoot>(document);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Welnevan.ContentModelingFramework
         /// </summary>
         public virtual T Duplicate<T>(T obj)
         {
-            if ((object)obj == null || obj is ValueType)
+            if (obj == null || obj is ValueType)
                 return obj;
 
             object clone;
@@ -127,15 +127,15 @@ namespace Welnevan.ContentModelingFramework
         /// </summary>
         public IList<T> Duplicate<T>(IList<T> list)
         {
-            List<T> eg_list = list as List<T>;
-            if (eg_list != null)
+            List<T> concreteList = list as List<T>;
+            if (concreteList != null)
             {
-                return Duplicate(eg_list);
+                return Duplicate(concreteList);
             }
-            T[] eg_array = list as T[];
-            if (eg_array != null)
+            T[] array = list as T[];
+            if (array != null)
             {
-                return Duplicate(eg_array);
+                return Duplicate(array);
             }
             return (IList<T>)Duplicate((object)list);
         }
@@ -198,15 +198,15 @@ namespace Welnevan.ContentModelingFramework
 
         public IDictionary<TKey, TValue> Duplicate<TKey, TValue>(IDictionary<TKey, TValue> dictionary)
         {
-            var eg_dictionary = dictionary as Dictionary<TKey, TValue>;
-            if (eg_dictionary != null)
+            var concreteDictionary = dictionary as Dictionary<TKey, TValue>;
+            if (concreteDictionary != null)
             {
-                return Duplicate(eg_dictionary);
+                return Duplicate(concreteDictionary);
             }
-            var eg_sortedDictionary = dictionary as SortedDictionary<TKey, TValue>;
-            if (eg_sortedDictionary != null)
+            var sortedDictionary = dictionary as SortedDictionary<TKey, TValue>;
+            if (sortedDictionary != null)
             {
-                return Duplicate(eg_sortedDictionary);
+                return Duplicate(sortedDictionary);
             }
             return (IDictionary<TKey, TValue>)Duplicate((object)dictionary);
         }

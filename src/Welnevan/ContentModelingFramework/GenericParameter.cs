@@ -61,7 +61,7 @@ namespace Welnevan.ContentModelingFramework
                 if (Value.Equals(bool.FalseString, StringComparison.InvariantCultureIgnoreCase))
                     return false;
 
-                throw new FormatException(String.Format("The value of 'Value' is not a boolean."));
+                throw new FormatException("The value of 'Value' is not a boolean.");
             }
             // Writes "True" or "False".
             set { Value = value.ToString(CInv); }

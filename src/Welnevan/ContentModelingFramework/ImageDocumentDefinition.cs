@@ -36,8 +36,8 @@ namespace Welnevan.ContentModelingFramework
             {
                 // The pattern's parent directory is checked first so that a pattern pointing below
                 // a missing folder yields no files instead of an enumeration error.
-                string gfn = Path.GetDirectoryName(Path.Combine(root.Directory.FullName, pattern));
-                if (Directory.Exists(gfn))
+                string patternDirectory = Path.GetDirectoryName(Path.Combine(root.Directory.FullName, pattern));
+                if (Directory.Exists(patternDirectory))
                 {
                     foreach (DirectoryInfo d in root.Directory.EnumerateDirectories(pattern))
                         list.AddRange(d.EnumerateFiles());

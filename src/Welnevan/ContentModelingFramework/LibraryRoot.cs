@@ -84,9 +84,7 @@ namespace Welnevan.ContentModelingFramework
                 return false;
             }
 
-            LibraryRoot lib = (LibraryRoot)obj;
-
-            return Equals(lib);
+            return Equals((LibraryRoot)obj);
         }
 
         public override int GetHashCode()

@@ -30,9 +30,9 @@ namespace Welnevan.ContentModelingFramework {
                 // An existing copy with this id is returned as is, so duplicating one managed
                 // object again yields the same copy. Proxy types are unwrapped so lookups and
                 // stores use one key type.
-                object obj2 = Cache.GetObject(CMFUtils.Unproxy(obj.GetType()), id, null, null);
-                if (obj2 != null) {
-                    return (T) obj2;
+                object existing = Cache.GetObject(CMFUtils.Unproxy(obj.GetType()), id, null, null);
+                if (existing != null) {
+                    return (T) existing;
                 }
             }
             

@@ -368,7 +368,7 @@ namespace Welnevan.ContentModelingFramework
         /// and product, one means product only, with DefinitionId as the parameter type. A type
         /// deriving from neither throws NotImplementedException.
         /// </summary>
-        private static Type GetDaType(Type definitionType, Func<Type, Type> resultOnParametricProduct, Func<Type, Type> resultOnStaticProduct)
+        private static Type GetDefinitionTypeArgument(Type definitionType, Func<Type, Type> resultOnParametricProduct, Func<Type, Type> resultOnStaticProduct)
         {
             Type boundType = CMFUtils.GetBoundType(definitionType, ParametricProductDefinitionType);
 
@@ -387,12 +387,12 @@ namespace Welnevan.ContentModelingFramework
 
         internal static Type GetProductType(Type definitionType)
         {
-            return GetDaType(definitionType, t => t.GetGenericArguments()[1], t => t.GetGenericArguments()[0]);
+            return GetDefinitionTypeArgument(definitionType, t => t.GetGenericArguments()[1], t => t.GetGenericArguments()[0]);
         }
 
         internal static Type GetParameterType(Type definitionType)
         {
-            return GetDaType(definitionType, t => t.GetGenericArguments()[0], t => typeof(DefinitionId));
+            return GetDefinitionTypeArgument(definitionType, t => t.GetGenericArguments()[0], t => typeof(DefinitionId));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Welnevan.ContentModelingFramework
 
         XObject IXmlSerializer.Serialize(object obj, ManagedSerializationContext ctx, string name, params object[] args)
         {
-            return (XObject)Serialize((T)obj, ctx, name, args);
+            return Serialize((T)obj, ctx, name, args);
         }
 
         protected abstract TXml Serialize(T obj, ManagedSerializationContext ctx, string name, params object[] args);
@@ -33,7 +33,7 @@ namespace Welnevan.ContentModelingFramework
         {
             // A deserializer may return a plain object; it is wrapped in a proxy so that callers
             // always get a managed proxy.
-            object obj = Deserialize((TXml)(object)xml, ctx, args);
+            object obj = Deserialize((TXml)xml, ctx, args);
 
             if (!CMFUtils.IsProxy(obj))
             {

@@ -27,8 +27,7 @@ namespace Welnevan.ContentModelingFramework {
 		/// </summary>
 		public static TextDocumentDefinition Create(Library library, IEnumerable<string> searchPatterns) {
 			var textMgr = library.GetManager<ManagedText>();
-			var doc = new TextDocumentDefinition(textMgr, searchPatterns);
-			return doc;
+			return new TextDocumentDefinition(textMgr, searchPatterns);
 		}
 
 		/// <summary>
@@ -38,9 +37,9 @@ namespace Welnevan.ContentModelingFramework {
 		public static TextDocumentDefinition CreateAndRegister(Library library, IEnumerable<string> searchPatterns) {
 			library.Register<ObjectManager<ManagedText>>();
 			var textMgr = library.GetManager<ManagedText>();
-			var doc = new TextDocumentDefinition(textMgr, searchPatterns);
-			library.Register(doc);
-			return doc;
+			var definition = new TextDocumentDefinition(textMgr, searchPatterns);
+			library.Register(definition);
+			return definition;
 		}
 
 		public static TextDocumentDefinition CreateAndRegister(Library library, params string[] searchPatterns) {

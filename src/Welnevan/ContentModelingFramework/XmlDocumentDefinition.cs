@@ -139,7 +139,7 @@ namespace Welnevan.ContentModelingFramework
         public override void Serialize(object rootObject, Stream stream, ManagedSerializationContext ctx)
         {
             var xmlRoot = CMFUtils.Serialize(RootObjectManager, rootObject, ctx, null);
-            var xmlDocument = new XDocument(new object[] { xmlRoot });
+            var xmlDocument = new XDocument(xmlRoot);
             xmlDocument.Save(stream);
         }
 

@@ -78,7 +78,7 @@ namespace Welnevan.ContentModelingFramework.Implementation
         }
 
         /// <summary>
-        /// Creates the optiobjExpadoMembers for the Generator. utility methods for getting proxy with interfaces that aren't directly supported
+        /// Creates the options for the Generator. utility methods for getting proxy with interfaces that aren't directly supported
         /// </summary>
         /// <param name="interceptor"></param>
         /// <returns></returns>
