@@ -51,9 +51,9 @@ namespace Welnevan.AppFwExt
 
             foreach (KeyValuePair<K, V> pair in sourceDictionary)
             {
-                K str = duplicationCtx.Duplicate<K>(pair.Key);
-                V local = duplicationCtx.Duplicate<V>(pair.Value);
-                destDictionary[str] = local;
+                K key = duplicationCtx.Duplicate<K>(pair.Key);
+                V value = duplicationCtx.Duplicate<V>(pair.Value);
+                destDictionary[key] = value;
             }
         }
 
@@ -74,10 +74,10 @@ namespace Welnevan.AppFwExt
                     list[num] = Path.GetFileNameWithoutExtension(list[num]);
                 }
             }
-            string str = null;
+            string extension = null;
             if (Path.HasExtension(name))
             {
-                str = Path.GetExtension(name);
+                extension = Path.GetExtension(name);
                 name = Path.GetFileNameWithoutExtension(name);
             }
             // Strips a numeric "_NN" so "doc_02" asks for the next free doc_NN.
@@ -117,8 +117,8 @@ namespace Welnevan.AppFwExt
             if (suffixes.Count > 0)
             {
                 suffixes.Sort();
-                int num2 = System.Math.Min(suffixes[0], suffixes[suffixes.Count - 1]);
-                if (num2 == 1)
+                int lowestSuffix = System.Math.Min(suffixes[0], suffixes[suffixes.Count - 1]);
+                if (lowestSuffix == 1)
                 {
                     newIndex = suffixes.Find(delegate (int i) {
                         return i + 1 != suffixes[(suffixes.IndexOf(i) + 1) % suffixes.Count];
@@ -129,9 +129,9 @@ namespace Welnevan.AppFwExt
             builder.Append(Path.GetFileNameWithoutExtension(name));
             // Pads to at least two digits: 3 becomes "_03", 100 stays "_100".
             builder.Append(string.Format("_{0:00}", newIndex + 1));
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(extension))
             {
-                builder.Append(str);
+                builder.Append(extension);
             }
             return builder.ToString();
         }
@@ -159,9 +159,9 @@ namespace Welnevan.AppFwExt
         {
             if (seekReadStreamToBegin)
             {
-                readStream.Seek((long)0L, SeekOrigin.Begin);
+                readStream.Seek(0L, SeekOrigin.Begin);
             }
-            for (int count = readStream.Read(Buffer, 0, 0x400); count > 0; count = readStream.Read(Buffer, 0, 0x400))
+            for (int count = readStream.Read(Buffer, 0, BufferSize); count > 0; count = readStream.Read(Buffer, 0, BufferSize))
             {
                 writeStream.Write(Buffer, 0, count);
             }

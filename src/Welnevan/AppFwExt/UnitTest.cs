@@ -41,7 +41,7 @@ namespace Welnevan.AppFwExt
         /// <summary>
         /// The message shows this method name, so named methods give readable failure messages.
         /// </summary>
-        private static String M(Delegate d)
+        private static String GetMethodName(Delegate d)
         {
             return d.Method.Name;
         }
@@ -49,31 +49,31 @@ namespace Welnevan.AppFwExt
         [DebuggerStepThrough]
         public void Assert<T1>(Func<bool> func)
         {
-            this.Assert(func.Invoke(), M(func));
+            this.Assert(func.Invoke(), GetMethodName(func));
         }
 
         [DebuggerStepThrough]
         public void Assert<T1>(Func<T1, bool> func, T1 p1)
         {
-            this.Assert(func.Invoke(p1), M(func));
+            this.Assert(func.Invoke(p1), GetMethodName(func));
         }
 
         [DebuggerStepThrough]
         public void Assert<T1, T2>(Func<T1, T2, bool> func, T1 p1, T2 p2)
         {
-            this.Assert(func.Invoke(p1, p2), M(func));
+            this.Assert(func.Invoke(p1, p2), GetMethodName(func));
         }
 
         [DebuggerStepThrough]
         public void Assert<T1, T2, T3>(Func<T1, T2, T3, bool> func, T1 p1, T2 p2, T3 p3)
         {
-            this.Assert(func.Invoke(p1, p2, p3), M(func));
+            this.Assert(func.Invoke(p1, p2, p3), GetMethodName(func));
         }
 
         [DebuggerStepThrough]
         public void Assert<T1, T2, T3, T4>(Func<T1, T2, T3, T4, bool> func, T1 p1, T2 p2, T3 p3, T4 p4)
         {
-            this.Assert(func.Invoke(p1, p2, p3, p4), M(func));
+            this.Assert(func.Invoke(p1, p2, p3, p4), GetMethodName(func));
         }
 
         /// <summary>

@@ -110,9 +110,9 @@ namespace Welnevan.AppFwExt.Serialization
         public static ComponentSerializationMedatada Find(string pComponentName)
         {
             InitAllInfosOnNeed();
-            ComponentSerializationMedatada matadata;
-            mAllMetadata.TryGetValue(pComponentName, out matadata);
-            return matadata;
+            ComponentSerializationMedatada metadata;
+            mAllMetadata.TryGetValue(pComponentName, out metadata);
+            return metadata;
         }
 
         public static IEnumerable<ComponentSerializationMedatada> All

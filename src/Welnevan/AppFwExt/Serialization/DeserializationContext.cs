@@ -316,7 +316,7 @@ namespace Welnevan.AppFwExt.Serialization
 			
 			// Orphans are read before the root so their ids are already stored when references are
 			// restored.
-			CollectOprhanObjects();
+			CollectOrphanObjects();
 
 			var deserRes = ser.Deserialize(rootElem, this, t);
 			// Runs after the root is read, when every id has its object; references from the
@@ -328,7 +328,7 @@ namespace Welnevan.AppFwExt.Serialization
 			return (T)deserRes;
 		}
 
-		void CollectOprhanObjects()
+		void CollectOrphanObjects()
 		{
 			var orphanContainerElement = (XmlElement)_document.DocumentElement.SelectSingleNode("OrphanContainer");
 			if (orphanContainerElement != null)
@@ -408,7 +408,7 @@ namespace Welnevan.AppFwExt.Serialization
 				_zip.Password = pPassword;
 
 			// The password has to be set before any entry stream is opened.
-			ZipEntry entry = _zip.GetEntry("data.xml");
+			ZipEntry entry = _zip.GetEntry(SpecialNames.DataFileNameInZip);
 
 			Stream s = _zip.GetInputStream(entry);
 			// A null resolver stops the document from fetching external entities or DTDs.

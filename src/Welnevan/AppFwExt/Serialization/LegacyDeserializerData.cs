@@ -57,16 +57,16 @@ namespace Welnevan.AppFwExt.Serialization
 			// parsed into the version. Anything else is an exact match, e.g. "1.2" matches only
 			// 1.2.
 			_versionCheckers = versionConstraints.Select<string, IVersionChecker>(c => {
-				if (c.StartsWith("<=")) return VC(c, 2, (v1, v2) => v1 <= v2);
-				if (c.StartsWith("<")) return VC(c, 1, (v1, v2) => v1 < v2);
-				if (c.StartsWith(">=")) return VC(c, 2, (v1, v2) => v1 >= v2);
-				if (c.StartsWith(">")) return VC(c, 1, (v1, v2) => v1 > v2);
+				if (c.StartsWith("<=")) return CreateVersionChecker(c, 2, (v1, v2) => v1 <= v2);
+				if (c.StartsWith("<")) return CreateVersionChecker(c, 1, (v1, v2) => v1 < v2);
+				if (c.StartsWith(">=")) return CreateVersionChecker(c, 2, (v1, v2) => v1 >= v2);
+				if (c.StartsWith(">")) return CreateVersionChecker(c, 1, (v1, v2) => v1 > v2);
 				if (c == "?") return new DetectUnknownVersionChecker();
-				return VC(c, 0, (v1, v2) => v1 == v2);
+				return CreateVersionChecker(c, 0, (v1, v2) => v1 == v2);
 			}).ToArray();
 		}
 
-		private static VersionChecker VC(string s, int startIdx, Func<Version, Version, bool> check)
+		private static VersionChecker CreateVersionChecker(string s, int startIdx, Func<Version, Version, bool> check)
 		{
 			Version refV = new Version(s.Substring(startIdx));
 			return new VersionChecker(refV, check);

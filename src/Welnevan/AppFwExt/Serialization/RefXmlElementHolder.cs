@@ -61,9 +61,9 @@ namespace Welnevan.AppFwExt.Serialization
 
         private void CreateIdAttribute()
         {
-            var clone = SpecialNames.CreateIdAttribute(Node.OwnerDocument);
-            clone.InnerText = mId.ToString();
-            Node.Attributes.Append(clone);
+            var idAttribute = SpecialNames.CreateIdAttribute(Node.OwnerDocument);
+            idAttribute.InnerText = mId.ToString();
+            Node.Attributes.Append(idAttribute);
         }
     }
 

@@ -85,7 +85,7 @@ namespace Welnevan.AppFwExt.Serialization
 			if (pDocument == null)
 			{
 				_serializationRootNode = _document.CreateElement("Serialization");
-				_serializationRootNode.SetAttribute("xmlns:s", "http://www.vendor.example/serialization");
+				_serializationRootNode.SetAttribute("xmlns:" + SpecialNames.Prefix, SpecialNames.NamespaceUri);
 				_document.AppendChild(_serializationRootNode);
 			}
 		}
@@ -136,8 +136,7 @@ namespace Welnevan.AppFwExt.Serialization
 				}
 
 				_objects2Nodes[obj] = value;
-				var orp = value as OrphanXmlElementHolder;
-				if (orp != null)
+				if (value is OrphanXmlElementHolder)
 					_orphanObjects.Add(obj);
 			}
 		}
@@ -341,7 +340,7 @@ namespace Welnevan.AppFwExt.Serialization
 			if (!string.IsNullOrEmpty(pPassword))
 				zipStream.Password = pPassword;
 
-			ZipEntry entry = new ZipEntry("data.xml");
+			ZipEntry entry = new ZipEntry(SpecialNames.DataFileNameInZip);
 			entry.DateTime = System.DateTime.Now;
 
 			zipStream.PutNextEntry(entry);

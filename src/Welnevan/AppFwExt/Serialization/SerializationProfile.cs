@@ -240,8 +240,7 @@ namespace Welnevan.AppFwExt.Serialization
             var result = GetSerializerImpl(pObjectType, mSerializers);
             if (pObjectType != pFieldType && result.SerializesToAttribute && result.WrapAmbiguousAttributes)
             {
-                var result2 = GetSerializerImpl(pObjectType, mWrapperSerializers);
-                return result2;
+                return GetSerializerImpl(pObjectType, mWrapperSerializers);
             }
             return result;
         }

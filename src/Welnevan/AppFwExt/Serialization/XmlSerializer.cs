@@ -152,14 +152,13 @@ namespace Welnevan.AppFwExt.Serialization {
                 pContext[pObject] = holder;
             }
             else {
-                var realHolder = (RefXmlElementHolder)holder;
-                if (realHolder.IsStub) {
+                if (holder.IsStub) {
                     node = pContext.Document.CreateElement(pNodeName);
-                    realHolder.Unstub(node);
+                    holder.Unstub(node);
                 }
                 else
                     node = holder.Node;
-                realHolder.NotifyReferencedTwice();
+                holder.NotifyReferencedTwice();
             }
             return holder;
         }

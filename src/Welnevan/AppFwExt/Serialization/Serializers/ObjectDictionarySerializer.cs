@@ -57,15 +57,15 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
             // makes it only a Ref.
             var keysChild = (nodeType & NodeType.WeakKeys) == 0;
             var valuesChild = (nodeType & NodeType.WeakValues) == 0;
-            var result = FormatStuff(dict.Keys, keysChild);
-            result = result.Concat(FormatStuff(dict.Values, valuesChild));
+            var result = PairWithNodeType(dict.Keys, keysChild);
+            result = result.Concat(PairWithNodeType(dict.Values, valuesChild));
             return result;
         }
 
-        private static IEnumerable<Tuple<object, NodeType>> FormatStuff(IEnumerable<object> asd, bool child)
+        private static IEnumerable<Tuple<object, NodeType>> PairWithNodeType(IEnumerable<object> objects, bool child)
         {
             var nt = child ? NodeType.Child : NodeType.Ref;
-            return asd.Select(o => new Tuple<object, NodeType>(o, nt));
+            return objects.Select(o => new Tuple<object, NodeType>(o, nt));
         }
 
         public override bool SerializesToAttribute
@@ -81,15 +81,15 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
         void ICollectionSerializer.AddItemInstanceByWeakItem(ICollection pCollection, WeakCollectionItem pWeakItem, int pIdx, DeserializationContext pContext, FieldInfo field)
         {
             var dict = (ObjectDictionary)pCollection;
-            var wip = (WeakItemPair)pWeakItem;
-            bool r1, r2;
-            var key = (string)wip.Item1.GetObject(pContext, field, out r1);
-            var val = wip.Item2.GetObject(pContext, field, out r2);
+            var pair = (WeakItemPair)pWeakItem;
+            bool keyFound, valueFound;
+            var key = (string)pair.Item1.GetObject(pContext, field, out keyFound);
+            var val = pair.Item2.GetObject(pContext, field, out valueFound);
             // An entry is added only when both key and value were found; a pair with either side
             // unresolved is dropped silently.
-            if (r1)
+            if (keyFound)
             {
-                if (r2)
+                if (valueFound)
                 {
                     // The indexer overwrites, so a duplicate key keeps the last value read.
                     dict[key] = val;
