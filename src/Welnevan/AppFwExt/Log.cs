@@ -91,20 +91,17 @@ namespace Welnevan.AppFwExt
 
 		public static void AppendLogFileListener(string logFileName)
 		{
-			var fileTl = new TextWriterTraceListener(logFileName);
-			Source.Listeners.Add(fileTl);
+			Source.Listeners.Add(new TextWriterTraceListener(logFileName));
 		}
 
 		public static void AppendConsoleListener()
 		{
-			var consoleTl = new ConsoleTraceListener();
-			Source.Listeners.Add(consoleTl);
+			Source.Listeners.Add(new ConsoleTraceListener());
 		}
 
 		public static void AppendDefaultLinstener()
 		{
-			var defaultTl = new DefaultTraceListener();
-			Source.Listeners.Add(defaultTl);
+			Source.Listeners.Add(new DefaultTraceListener());
 		}
 		public static void ClearListeners()
 		{
@@ -193,8 +190,7 @@ namespace Welnevan.AppFwExt
 			}
 
 			// DateTime.Now in invariant format: local time, not UTC.
-			var tempTime = string.Format(CultureInfo.InvariantCulture, "[{0}] ", DateTime.Now);
-			msg = tempTime + msg;
+			msg = string.Format(CultureInfo.InvariantCulture, "[{0}] ", DateTime.Now) + msg;
 			// Logging must never throw into callers; a failing listener or bad format string loses
 			// the message silently.
 			try

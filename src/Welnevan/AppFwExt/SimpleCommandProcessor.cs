@@ -30,14 +30,12 @@ namespace Welnevan.AppFwExt
 
         public void ProcessAction(Action executionAction)
         {
-            Command comm = new Command(executionAction, null);
-            ProcessCommand(comm);
+            ProcessCommand(new Command(executionAction, null));
         }
 
         public void ProcessAction(Action executionAction, Action unexecutionAction)
         {
-            Command comm = new Command(executionAction, unexecutionAction);
-            ProcessCommand(comm);
+            ProcessCommand(new Command(executionAction, unexecutionAction));
         }
     }
 }

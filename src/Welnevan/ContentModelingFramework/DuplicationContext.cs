@@ -62,8 +62,7 @@ namespace Welnevan.ContentModelingFramework
         /// </summary>
         public static T DuplicateSingle<T>(T obj, ICreationContext creationContext = null)
         {
-            DuplicationContext dc = new DuplicationContext(creationContext: creationContext);
-            return dc.Duplicate<T>(obj);
+            return new DuplicationContext(creationContext: creationContext).Duplicate<T>(obj);
         }
 
         /// <summary>
