@@ -33,8 +33,8 @@ namespace Welnevan.ContentModelingFramework
         }
 
         /// <summary>
-        /// By default a product may be cached only if its type implements IDuplicatable, presumably
-        /// so a cached product can be handed out as a copy.
+        /// By default a product may be cached only if its type implements IDuplicatable, so a
+        /// cached product can be handed out as a copy.
         /// </summary>
         protected virtual bool IsProductCacheable(TParameters parameters, ICreationContext creationContext)
         {

@@ -101,13 +101,11 @@ namespace Welnevan.AppFwExt.Serialization
 				deserAssemblies.Add(type.Assembly);
 
 			// Add only those, that will be needed by the deserializer!
-			XmlElement el;
 			foreach (var cmd in ComponentSerializationMedatada.All)
 			{
 				if (deserAssemblies.Contains(cmd.Assembly))
 				{
-					el = cmd.CreateXmlNodeForSerializationFile(_document);
-					componentsElement.AppendChild(el);
+					componentsElement.AppendChild(cmd.CreateXmlNodeForSerializationFile(_document));
 				}
 			}
 

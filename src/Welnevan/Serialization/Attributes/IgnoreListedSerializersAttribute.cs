@@ -3,7 +3,7 @@ using System;
 namespace Welnevan.Serialization.Attributes
 {
     /// <summary>
-    /// The type list is stored here and the shown code exposes no accessor for it.
+    /// The type list is stored here; no accessor exposes it.
     /// </summary>
     public class IgnoreListedSerializersAttribute : Attribute
     {

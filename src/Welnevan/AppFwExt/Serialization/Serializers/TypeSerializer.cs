@@ -15,8 +15,8 @@ namespace Welnevan.AppFwExt.Serialization.Serializers
         }
         protected override object DeserializeImpl(XmlNode pNode, DeserializationContext pContext, Type pConcreteType, params object[] pParameters)
         {
-            // The true argument is passed on every read; the method's handling of it is not part
-            // of these files.
+            // With true, a type name that cannot be resolved throws
+            // SerializationTypeLoadingException.
             return SerializationProfile.GetTypeBySimplifiedName(pNode.Value, true);
         }
 
